@@ -28,6 +28,16 @@ namespace vol
 		{
 		}
 
+		public Texture2D(int width, int height, int colorMode, byte[] data)
+		{
+			this.width = width;
+			this.height = height;
+			this.colorMode = colorMode;
+			this.data = data;
+			minVal = calcMinVal();
+			maxVal = calcMaxVal();
+		}
+
 		public Texture2D(int width, int height, int colorMode, float minVal, float maxVal, byte[] data)
 			: this(width, height, colorMode, data)
 		{

@@ -21,6 +21,23 @@ namespace vol {
 		private Stack zoomStack;
 		
 		/// <summary>
+		/// Constructor, makes the empty zoom stack
+		/// </summary>
+		public Zoom() {
+			zoomStack = new Stack();
+		}
+		
+		/// <summary>
+		/// Constructor
+		/// </summary>
+		/// <param name="x">x-offset of the initial extend</param>
+		/// <param name="y">y-offset of the initial extend</param>
+		/// <param name="width">width of the initial extend</param>
+		/// <param name="height">height of the initial extend</param>
+		public Zoom(float x, float y, float width, float height) : this(new RectangleF(x, y, width, height)) {
+		}
+		
+		/// <summary>
 		/// Constructor
 		/// </summary>
 		/// <param name="initialExtend">Defines the initial position at which the zooming on surface should begin</param>
@@ -144,6 +161,19 @@ namespace vol {
 		}
 		
 		/// <summary>
+		/// Zooms the current extend around its centre
+		/// </summary>
+		/// <param name="fx">zoomFactor in x, the width is divided by it</param>
+		/// <param name="fy">zoomFactor in y, the height is divided by it</param>
+		public void zoom(double fx, double fy) {
+			float cx = currExt.X + currExt.Width / 2f;
+			float cy = currExt.Y + currExt.Height / 2f;
+			float w = (float)(currExt.Width / fx);
+			float h = (float)(currExt.Height / fy);
+			currExt = new RectangleF(cx - w / 2f, cy - h / 2f, w, h);
+		}
+		
+		/// <summary>
 		/// Performs a 1 to 1 zoom
 		/// </summary>
 		/// <param name="imgWidth">Width of the image</param>
@@ -250,6 +280,32 @@ namespace vol {
 		}
 		
 		/// <summary>
+		/// Ends the query box and zooms to its area; a box without width or height changes nothing
+		/// </summary>
+		/// <param name="x">x-coordinate</param>
+		/// <param name="y">y-coordinate</param>
+		/// <param name="displayWidth">width of the display-area</param>
+		/// <param name="displayHeight">height of the display-area</param>
+		public void queryZoomEnd(int x, int y, int displayWidth, int displayHeight) {
+			if (!queryZoom) {
+				return;
+			}
+			queryZoomDrag(x, y, displayWidth, displayHeight);
+			queryZoom = false;
+			if (mx == sx || my == sy) {
+				return;
+			}
+			// screen y grows downward, so the lower box edge gives the smaller y
+			float x0 = mapX((int)System.Math.Min(sx, mx), displayWidth);
+			float x1 = mapX((int)System.Math.Max(sx, mx), displayWidth);
+			float y0 = mapY((int)System.Math.Max(sy, my), displayHeight);
+			float y1 = mapY((int)System.Math.Min(sy, my), displayHeight);
+			zoomStack.Push(currExt);
+			// + 1 as in mapX: a box over the whole display gives the current extend again
+			currExt = new RectangleF(x0, y0, x1 - x0 + 1f, y1 - y0 + 1f);
+		}
+		
+		/// <summary>
 		/// clear all items in zoomstack
 		/// </summary>
 		public void resetZoomStack() {
@@ -304,8 +360,7 @@ namespace vol {
 		/// restores last zoom stage
 		/// </summary>
 		public void lastZoomStage() {
-			// An empty stack leaves the extent as is; zoomStack stays null until resetExtend or
-			// resetZoomStack runs.
+			// An empty stack leaves the extent as is.
 			if (zoomStack.Count > 0) {
 				currExt = (RectangleF) zoomStack.Pop();
 			}

@@ -227,6 +227,52 @@ namespace vol.geom
         }
 
         /// <summary>
+        /// Matrix mal Vektor, alle vier Komponenten.
+        /// </summary>
+        /// <param name="v"></param>
+        /// <returns>neuer Vektor A*v</returns>
+        public Vector3D mult(Vector3D v)
+        {
+            float[] c=v.getCoordRef();
+            float[] r=new float[4];
+            for (int i=0; i<4; i++)
+                for (int j=0; j<4; j++)
+                    r[i]+=elem[i,j]*c[j];
+            return new Vector3D(r);
+        }
+
+        /// <summary>
+        /// this=this*m, m wirkt also zuerst auf einen Vektor.
+        /// </summary>
+        /// <param name="m"></param>
+        public void concat(Matrix3D m)
+        {
+            setProduct(elem,m.getElemRef());
+        }
+
+        /// <summary>
+        /// this=m*this, m wirkt also zuletzt auf einen Vektor.
+        /// </summary>
+        /// <param name="m"></param>
+        public void concatLeft(Matrix3D m)
+        {
+            setProduct(m.getElemRef(),elem);
+        }
+
+        /// <summary>
+        /// Writes a*b into elem in place, so references from getElemRef stay live.
+        /// </summary>
+        private void setProduct(float[,] a, float[,] b)
+        {
+            float[,] p=new float[4,4];
+            for (int i=0; i<4; i++)
+                for (int j=0; j<4; j++)
+                    for (int k=0; k<4; k++)
+                        p[i,j]+=a[i,k]*b[k,j];
+            Array.Copy(p,elem,16);
+        }
+
+        /// <summary>
         /// One row per line, elements separated by spaces.
         /// </summary>
         public override string ToString()

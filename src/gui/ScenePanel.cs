@@ -3,8 +3,6 @@ using CsGL.OpenGL;
 using System.Windows.Forms;
 using System.Drawing;
 
-using vol.data;
-using vol.render;
 using vol.scene;
 using vol.geom;
 using vol.raycast;
@@ -573,6 +571,15 @@ namespace vol.gui
         this.Focus();
       }   
 
+      protected override void OnMouseDown(MouseEventArgs e)
+      {
+        if(this.viewMode==IMAGE && e.Button==MouseButtons.Left)
+          zoom.queryZoomStart(e.X,e.Y);
+        //----- a right drag turns the box from here -----
+        if(e.Button==MouseButtons.Right)
+          mousePos=new Point(e.X,e.Y);
+      }
+
       protected override void OnMouseMove(MouseEventArgs e)
       {
         if(this.viewMode==IMAGE)
@@ -585,8 +592,8 @@ namespace vol.gui
           }
           if((e.Button&MouseButtons.Right)>0 && !this.rendering)
           {
-            // mousePos is only set here, during a drag, so the first right-drag after a click
-            // measures its delta from a stale or zero position.
+            // mousePos is set on the right press and moved along here, so each step turns the
+            // box by the pointer's move since the last one.
             int deltaX=e.X-mousePos.X;
             int deltaY=e.Y-mousePos.Y;
             

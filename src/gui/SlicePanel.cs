@@ -281,13 +281,13 @@ namespace vol.gui
 			
 			// Stack modes 0, 1 and 2 match the axes chosen by zSlices, ySlices and xSlices. For
 			// modes 1 and 2 the screen axis is flipped against the volume depth, so the lookup
-			// uses depth minus the mapped coordinate.
+			// uses the last depth index minus the mapped coordinate, as SliceRender does.
 			if(stackMode==0){
 				val = volData.getVal2(x,y, sc.getSliceNumber());
 			}else if(stackMode==1){
-				val = volData.getVal2(x,sc.getSliceNumber(),volData.getDepth()-y);
+				val = volData.getVal2(x,sc.getSliceNumber(),volData.getDepth()-1-y);
 			}else if(stackMode==2){
-				val = volData.getVal2(sc.getSliceNumber(),y,volData.getDepth()-x);
+				val = volData.getVal2(sc.getSliceNumber(),y,volData.getDepth()-1-x);
 			}
 			
 			// The panel assumes its parent is a SliceViewer; any other parent makes this cast

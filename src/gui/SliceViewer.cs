@@ -93,7 +93,7 @@ namespace vol.gui
 
             // The editor panel gets the slice panel's own transfer function object, so edits in
             // the dialog reach the displayed slices.
-            TransferPanel tf = new TransferPanel(slicePanel.getTransferFktRef(),
+            TransferPanel tf = new TransferPanel((vol.transfer.LinearFkt) slicePanel.getTransferFktRef(),
                                                   slicePanel);
             transferDlg      = new TransferDlg(tf);
             transferDlg.Owner = this;

@@ -2,12 +2,8 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
-using csGL.GLPrimitives;
-using csGL.GLWindow;
 using vol;
-using vol.rend;
 using vol.transfer;
-using vol.util;
 
 namespace vol.gui {
 
@@ -56,6 +52,9 @@ namespace vol.gui {
 		private TransferKnob[] knobs = null;
 
 		private Bitmap buffer;
+		public TransferPanel() : this(null, null) {
+		}
+
 		public TransferPanel(LinearFkt t, IRenderPanel panel) {
 			// create default fkt if t is null
 			tf = t;
@@ -102,6 +101,71 @@ namespace vol.gui {
 
 		}
 
+
+		private void calcMappingMatrizes() {
+			// keys run across the width, alpha 0 lies on the bottom edge and alpha 1 on the top
+			kx0 = drawClient.X;
+			ky0 = drawClient.Y + drawClient.Height;
+			kw = drawClient.Width;
+			kh = drawClient.Height;
+		}
+
+		private void render() {
+			knobs = tf.getKnobsRef();
+			if(buffer == null) {
+				return;
+			}
+			Graphics g = Graphics.FromImage(buffer);
+			g.Clear(this.BackColor);
+			g.DrawRectangle(Pens.LightGray, drawClient.X, drawClient.Y, drawClient.Width, drawClient.Height);
+
+			// alpha curve through the knobs
+			Point[] curve = new Point[knobs.Length];
+			for(int i = 0; i < knobs.Length; i++) {
+				curve[i] = new Point(mapToPosX(knobs[i].getKey(), kx0, kw), mapToPosY(knobs[i].getDataRef()[3], ky0, kh));
+			}
+			g.DrawLines(Pens.Black, curve);
+
+			for(int i = 0; i < knobs.Length; i++) {
+				float[] vals = knobs[i].getDataRef();
+				RectangleF r = getExtend(knobs[i].getKey(), vals[3]);
+				SolidBrush b = new SolidBrush(Color.FromArgb((int)(vals[0] * 255), (int)(vals[1] * 255), (int)(vals[2] * 255)));
+				g.FillRectangle(b, r);
+				g.DrawRectangle(Pens.Black, r.X, r.Y, r.Width, r.Height);
+				b.Dispose();
+			}
+
+			// color bar, cdy below the plot
+			int barY = (int)ky0 + cdy;
+			for(int x = (int)kx0; x < (int)(kx0 + kw); x++) {
+				float[] c = tf.evaluate(mapToKey(x, kx0, kw));
+				if(c != null) {
+					Pen p = new Pen(Color.FromArgb((int)(c[0] * 255), (int)(c[1] * 255), (int)(c[2] * 255)));
+					g.DrawLine(p, x, barY, x, barY + ch - 1);
+					p.Dispose();
+				}
+			}
+			g.Dispose();
+		}
+
+		/// <summary>
+		/// The knob's square, KNOB_SIZE around its point.
+		/// </summary>
+		private RectangleF getExtend(float key, float alpha) {
+			return new RectangleF(mapToPosX(key, kx0, kw) - KNOB_SIZE, mapToPosY(alpha, ky0, kh) - KNOB_SIZE,
+				2 * KNOB_SIZE, 2 * KNOB_SIZE);
+		}
+
+		private void insert(int x, int y) {
+			float key = mapToKey(x, kx0, kw);
+			if(key < tf.getMinVal() || key > tf.getMaxVal()) {
+				return;
+			}
+			float alpha = Math.Min(1, Math.Max(0, mapToAlpha(y, ky0, kh)));
+			float[] col = tf.evaluate(key);
+			col[3] = alpha;
+			tf.insert(key, col);
+		}
 
 		protected override void OnPaint(System.Windows.Forms.PaintEventArgs e) {
 			base.OnPaint (e);
@@ -269,6 +333,23 @@ namespace vol.gui {
 		}
 
 	   
+		protected override void OnMouseMove(System.Windows.Forms.MouseEventArgs e) {
+			if(dragMode) {
+				float[] data = (float[])dragKnob.getDataRef().Clone();
+				data[3] = Math.Min(1, Math.Max(0, mapToAlpha(e.Y, ky0, kh)));
+				// end knobs keep their key and change alpha only
+				float newKey = dragKey;
+				if(boundNode == -1) {
+					newKey = Math.Min(tf.getMaxVal(), Math.Max(tf.getMinVal(), mapToKey(e.X, kx0, kw)));
+				}
+				tf.update(dragKey, newKey, data);
+				dragKey = newKey;
+				mouseDragged = true;
+				render();
+				this.Refresh();
+			}
+		}
+
 		protected override void OnMouseUp(System.Windows.Forms.MouseEventArgs e) {
 			  
 			if(e.Button == MouseButtons.Left) {

@@ -3,7 +3,6 @@ using System.IO;
 using System.Drawing;
 using System.Globalization;
 using System.Windows.Forms;
-using vol.gui.imagepane;
 using System.Threading;
 
 namespace vol.gui

@@ -8,7 +8,7 @@ namespace vol.shading
 	/// Jeder Shader muss dieses Interface implementieren. Der Renderer ist nur noch von diesem
 	/// Interface abhängig. Jede Shading Methode kann so schnell ausgetauscht werden.
 	/// </summary>
-	public interface IShader
+	public partial interface IShader
 	{
 		/// <summary>
 		/// Wertet den vorliegenden Strahl entsprechend durch das Samplen und durch eine
