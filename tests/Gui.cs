@@ -95,15 +95,20 @@ namespace vol.tests
 		}
 
 		/// <summary>
-		/// Loads a dataset into a shown main window, as Datensatz laden... does once the file is
-		/// chosen, and waits until both viewer buttons are enabled.
+		/// Datensatz laden... in a shown main window: the file dialog is answered with path, or
+		/// cancelled where path is null. Waits until both viewer buttons are enabled.
 		/// </summary>
-		public static VolPack load(string path)
+		public static VolPack load(string path, VolPack main = null)
 		{
-			VolPack main = new VolPack();
-			main.Show();
-			set(main, "volData", new VolDataset(path, main));
-			pump(() => get<Button>(main, "bSceneViewer").Enabled);
+			if(main == null)
+			{
+				main = new VolPack();
+				main.Show();
+			}
+			get<FileDialog>(main, "openFileDialog1").FileName = path;
+			modal(() => call(main, "button3_Click", null, EventArgs.Empty), f => press(f, path == null ? "Cancel" : "Open"));
+			if(path != null)
+				pump(() => get<Button>(main, "bSceneViewer").Enabled);
 			return main;
 		}
 
@@ -113,6 +118,19 @@ namespace vol.tests
 			VolDataset data = get<VolDataset>(main, "volData");
 			main.Hide();
 			return data;
+		}
+
+		/// <summary>
+		/// Clicks the button labelled text among the form's controls.
+		/// </summary>
+		public static bool press(Control c, string text)
+		{
+			if(c is Button && c.Text == text)
+			{
+				((Button)c).PerformClick();
+				return true;
+			}
+			return c.Controls.Cast<Control>().Any(k => press(k, text));
 		}
 
 		public static void set(object o, string name, object value)

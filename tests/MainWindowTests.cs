@@ -21,6 +21,11 @@ namespace vol.tests
 			// samples are little-endian, x fastest, then y, then z
 			Assert.Equal(Gui.ramp(5, 3, 2), data.getVal(5, 3, 2));
 			Assert.True(data.getGradMaxVal() > 0);
+
+			// cancelling the dialog changes nothing
+			Gui.load(null, main);
+			Assert.Same(data, Gui.get<VolDataset>(main, "volData"));
+			Assert.Equal("4.096", Gui.text(main, "lVoxel"));
 			main.Close();
 		}
 
