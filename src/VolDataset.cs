@@ -112,7 +112,8 @@ namespace vol {
 				Console.WriteLine("finished");
 				Console.WriteLine("\nminVal: " + minVal + " maxVal: " + maxVal);
 				if (state.volPack != null) {
-					state.volPack.loadingFinished();
+					// On the window's thread, once the caller has stored this dataset.
+					state.volPack.BeginInvoke(new MethodInvoker(state.volPack.loadingFinished));
 				}
 			}			
 		}
