@@ -117,7 +117,6 @@ namespace vol.gui {
 			}
 			Graphics g = Graphics.FromImage(buffer);
 			g.Clear(this.BackColor);
-			g.DrawRectangle(Pens.LightGray, drawClient.X, drawClient.Y, drawClient.Width, drawClient.Height);
 
 			// alpha curve through the knobs
 			Point[] curve = new Point[knobs.Length];
