@@ -276,7 +276,7 @@ namespace vol {
 		}
 				
 		/// <summary>
-		/// Trilinear sample within the volume, clamped to [0, maxVal]; returns 0 outside.
+		/// Trilinear sample within the volume, clamped to [minVal, maxVal]; returns 0 outside.
 		/// </summary>
 		public float getTrilinearVal(float x, float y, float z) {
 			if (x >= 0 && x <= width-1 && y >=0 && y <= height-1 && z >=0 && z<=depth-1) {		
@@ -308,11 +308,11 @@ namespace vol {
 					+ rz * omrx * omry * c001 + rx * rz * omry * c101
 					+ ry * rz * omrx * c011 + rx * ry * rz * c111;
 				
-				/* assure mapping from [0,maxVal) */
+				/* assure mapping from [minVal,maxVal] */
 				if (ret >= maxVal) {
 					ret = maxVal;
-				} else if (ret < 0) {
-					ret = 0;
+				} else if (ret < minVal) {
+					ret = minVal;
 				}
 				return ret;
 			}

@@ -114,7 +114,20 @@ namespace vol.tests
 
 		public static VolDataset ramp32()
 		{
-			VolPack main = load(makeDat(32, 16, 8, ramp));
+			return dataset(makeDat(32, 16, 8, ramp));
+		}
+
+		/// <summary>
+		/// Background 100, the volume's minimum, around a ball of 4100 centred on slice 0.
+		/// </summary>
+		public static VolDataset ball(int w, int h, int d)
+		{
+			return dataset(makeDat(w, h, d, (x, y, z) => (x - w / 2) * (x - w / 2) + (y - h / 2) * (y - h / 2) + z * z < h * h / 4 ? 4100 : 100));
+		}
+
+		private static VolDataset dataset(string path)
+		{
+			VolPack main = load(path);
 			VolDataset data = get<VolDataset>(main, "volData");
 			main.Hide();
 			return data;

@@ -16,9 +16,9 @@ namespace vol.tests
 		// the pixel in the image's centre, whose ray runs through the box
 		private const int CENTRE = 4 * (32 * 64 + 32);
 
-		private static SceneViewer open()
+		private static SceneViewer open(VolDataset volData = null)
 		{
-			SceneViewer v = new SceneViewer(data, "ramp.dat");
+			SceneViewer v = new SceneViewer(volData ?? data, "ramp.dat");
 			v.Show();
 			Application.DoEvents();
 			return v;
@@ -71,7 +71,9 @@ namespace vol.tests
 		[Fact]
 		public void imageRendersOnceAt256AndGoesBackTo64()
 		{
-			SceneViewer v = open();
+			// trilinear samples between background voxels stay at the minimum
+			SceneViewer v = open(Gui.ball(40, 30, 18));
+			Gui.get<RadioButton>(v, "rbComp").Checked = true;
 			Gui.call(v, "button1_Click_1", null, EventArgs.Empty);
 			Assert.Equal(256, panel(v).getTexRef().getWidth());
 			Assert.Equal("res: 256 x 256", Gui.text(v, "pImageRes"));

@@ -144,9 +144,9 @@ namespace vol.tests
 			Assert.True(Gui.get<bool>(panel(v), "blending"));
 			v.Close();
 
-			// 20 voxels across a 16 texel texture: samples fall between voxels
-			VolDataset narrow = Gui.get<VolDataset>(Gui.load(Gui.makeDat(20, 16, 8, Gui.ramp)), "volData");
-			v = open(narrow);
+			// 20 x 18 voxels on a 16 x 16 texture: samples fall between voxels, and those between
+			// background voxels stay at the minimum
+			v = open(Gui.ball(20, 18, 10));
 			sc = panel(v).getSliceControllerRef();
 			byte[] nearest = (byte[])sc.getTexData().Clone();
 			Gui.get<CheckBox>(v, "cTrilinear").Checked = true;
