@@ -140,14 +140,14 @@ namespace vol
 			{
 				float div = maxVal - minVal;
 				// Runs only for GRAY when the range is nonzero and narrower than 255; for minVal 0
-				// and maxVal 100 the factor is 2.55. minVal is not subtracted, so products above
-				// 255 wrap in the byte cast.
+				// and maxVal 100 the factor is 2.55. minVal is subtracted first, so minVal..maxVal
+				// becomes 0..255.
 				if(div!=0 && div<0xFF)
 				{
 					float factor = (float)0xFF/div; 
 					for(int i=0; i<data.Length; i++)
 					{
-						data[i] = (byte)(data[i]*factor);
+						data[i] = (byte)((data[i]-minVal)*factor);
 					}
 				}
 			}

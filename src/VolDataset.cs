@@ -123,9 +123,12 @@ namespace vol {
 		/// until loadingFinished is signalled.
 		/// </summary>
 		private void asyncRead(String fileName, VolPack volPack) {
-			// Opens the file a second time just for the header; a null result makes the indexing
-			// below throw.
+			// Opens the file a second time just for the header; a null result ends the load with
+			// an IOException.
 			int[] header = readHeader(fileName);
+			if (header == null) {
+				throw new IOException("Cannot read the header of " + fileName);
+			}
 			width = (int)header[0];
 			height = (int)header[1];
 			depth = (int)header[2];
@@ -139,6 +142,7 @@ namespace vol {
 				s = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read, 1, true);
 			} catch (Exception exc){
 				Console.WriteLine(exc.Message);
+				throw;
 			}
 				
 			// Skips the 6-byte header of three 16-bit dimensions.
@@ -180,7 +184,7 @@ namespace vol {
 		public static int[] readHeader(String fileName) {
 			Stream s = null;
 			try {
-				s = new FileStream(fileName, FileMode.Open);
+				s = new FileStream(fileName, FileMode.Open, FileAccess.Read);
 				int[] res = new int[3];
 				res[0] = readRevUShort(s);
 				res[1] = readRevUShort(s);
@@ -189,6 +193,10 @@ namespace vol {
 				return res;
 			} catch (Exception exc){
 				Console.WriteLine(exc.Message);
+			} finally {
+				if (s != null) {
+					s.Close();
+				}
 			}
 			return null;
 		}
@@ -261,8 +269,7 @@ namespace vol {
 		}
 		
 		/// <summary>
-		/// Nearest-neighbour sample; returns -1 outside the volume, which callers near the edges
-		/// subtract as a value.
+		/// Nearest-neighbour sample; returns -1 outside the volume.
 		/// </summary>
 		public int getVal2(float x, float y, float z) {
 			int nx = 0, ny = 0, nz = 0;
@@ -339,8 +346,7 @@ namespace vol {
 				}
 				for (int y = 0; y < height; y++) {
 					for (int z = 0; z < depth; z++) {
-						// Boundary voxels use -1 for the missing neighbour, so their gradients
-						// come out larger.
+						// Boundary voxels take their own value for the missing neighbour.
 						tmpGrad  = getGradient2(x,y,z).length();
 						grad[x,y,z] = tmpGrad;
 						if (tmpGrad > gradMaxVal) {
@@ -359,9 +365,9 @@ namespace vol {
 		
 		public Vector3D getGradient2(float x, float y, float z) {
 			if (x >= 0 && x <= width-1 && y >= 0 && y <= height-1 && z >= 0 && z <= depth-1) {
-				Vector3D ret =  new Vector3D(0.5f*(getVal2(x+1,y,z) - getVal2(x-1,y,z)),
-					0.5f*(getVal2(x,y+1,z) - getVal2(x,y-1,z)),
-					0.5f*(getVal2(x,y,z+1) - getVal2(x,y,z-1)));
+				Vector3D ret =  new Vector3D(0.5f*(getVal2(Math.Min(x+1,width-1),y,z) - getVal2(Math.Max(x-1,0),y,z)),
+					0.5f*(getVal2(x,Math.Min(y+1,height-1),z) - getVal2(x,Math.Max(y-1,0),z)),
+					0.5f*(getVal2(x,y,Math.Min(z+1,depth-1)) - getVal2(x,y,Math.Max(z-1,0))));
 				// Scales by the value range; if every voxel has the same value this divides by
 				// zero.
 				float norm = 1f / (float)(maxVal - minVal);
@@ -373,9 +379,9 @@ namespace vol {
 			
 		public Vector3D getTriGradient(float x, float y, float z) {
 			if (x >= 0 && x <= width-1 && y >= 0 && y <= height-1 && z >= 0 && z <= depth-1) {
-				Vector3D ret =  new Vector3D(0.5f*(getTrilinearVal(x+1,y,z) - getTrilinearVal(x-1,y,z)),
-					0.5f*(getTrilinearVal(x,y+1,z) - getTrilinearVal(x,y-1,z)),
-					0.5f*(getTrilinearVal(x,y,z+1) - getTrilinearVal(x,y,z-1)));
+				Vector3D ret =  new Vector3D(0.5f*(getTrilinearVal(Math.Min(x+1,width-1),y,z) - getTrilinearVal(Math.Max(x-1,0),y,z)),
+					0.5f*(getTrilinearVal(x,Math.Min(y+1,height-1),z) - getTrilinearVal(x,Math.Max(y-1,0),z)),
+					0.5f*(getTrilinearVal(x,y,Math.Min(z+1,depth-1)) - getTrilinearVal(x,y,Math.Max(z-1,0))));
 				float norm = 1f / (float)(maxVal - minVal);
 				ret = ret.mult(norm);
 				return ret;

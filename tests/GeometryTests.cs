@@ -37,6 +37,27 @@ namespace vol.tests
 		}
 
 		[Fact]
+		public void translateMovesPointsSetZWritesZAndTurnsKeepTheirSignedAxis()
+		{
+			near(new Vector3D(6, 1, 5, 1), Matrix3D.translate(5, -1, 2).mult(new Vector3D(1, 2, 3, 1)));
+			near(new Vector3D(1, 2, 3, 0), Matrix3D.translate(5, -1, 2).mult(new Vector3D(1, 2, 3, 0)));
+
+			Vector3D v = new Vector3D(1, 2, 3, 1);
+			v.setZ(7);
+			near(new Vector3D(1, 2, 7, 1), v);
+
+			// the axis stays put, and turning about -axis is turning back about axis
+			Vector3D p = new Vector3D(0.3f, 0.5f, -0.2f, 1);
+			foreach(Vector3D axis in new Vector3D[]{new Vector3D(0, -0.6f, 0.8f), new Vector3D(-0.6f, 0, 0.8f), new Vector3D(-1, 0, 0)})
+			{
+				near(axis, Matrix3D.rotateXYZ(0.7, axis).mult(axis));
+				near(Matrix3D.rotateXYZ(-0.7, axis.mult(-1)).mult(p), Matrix3D.rotateXYZ(0.7, axis).mult(p));
+			}
+			near(Matrix3D.rotateZ(0.7).mult(p), Matrix3D.rotateXYZ(0.7, new Vector3D(0, 0, 1)).mult(p));
+			near(Matrix3D.rotateX(0.7).mult(p), Matrix3D.rotateXYZ(0.7, new Vector3D(1, 0, 0)).mult(p));
+		}
+
+		[Fact]
 		public void turnedBoxMapsAWorldPointToTheVoxelOfThePointTurnedBack()
 		{
 			VolDataset data = Gui.ramp32();

@@ -152,20 +152,23 @@ namespace vol.tests
 		}
 
 		/// <summary>
-		/// Runs open, which shows a modal form, hands that form to onShown from a timer tick, and
-		/// returns when the modal form is closed.
+		/// Runs open, which shows modal forms one after another, hands each new form to the next
+		/// of onShown from a timer tick, and returns when open returns.
 		/// </summary>
-		public static void modal(Action open, Action<Form> onShown)
+		public static void modal(Action open, params Action<Form>[] onShown)
 		{
-			Form[] before = Application.OpenForms.Cast<Form>().ToArray();
+			var seen = Application.OpenForms.Cast<Form>().ToList();
+			int next = 0;
 			System.Windows.Forms.Timer t = new System.Windows.Forms.Timer();
 			t.Interval = 200;
 			t.Tick += (s, e) => {
-				Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(x => !before.Contains(x) && x.Visible);
+				Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(x => !seen.Contains(x) && x.Visible);
 				if(f != null)
 				{
-					t.Stop();
-					onShown(f);
+					seen.Add(f);
+					if(++next == onShown.Length)
+						t.Stop();
+					onShown[next - 1](f);
 				}
 			};
 			t.Start();

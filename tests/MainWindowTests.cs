@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Windows.Forms;
 using vol;
 using vol.gui;
@@ -26,7 +27,38 @@ namespace vol.tests
 			Gui.load(null, main);
 			Assert.Same(data, Gui.get<VolDataset>(main, "volData"));
 			Assert.Equal("4.096", Gui.text(main, "lVoxel"));
+
+			// a second file replaces the first one's statistics
+			Gui.load(Gui.makeDat(8, 4, 2, Gui.ramp), main);
+			Assert.NotSame(data, Gui.get<VolDataset>(main, "volData"));
+			Assert.Equal("64", Gui.text(main, "lVoxel"));
 			main.Close();
+		}
+
+		[Fact]
+		public void aFileOpenForReadingElsewhereLoadsAndALockedOneShowsTheErrorBox()
+		{
+			string path = Gui.makeDat(8, 4, 2, Gui.ramp);
+			using(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+			{
+				VolPack main = Gui.load(path);
+				Assert.Equal("64", Gui.text(main, "lVoxel"));
+				main.Close();
+			}
+			using(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.None))
+			{
+				VolPack main = new VolPack();
+				main.Show();
+				Gui.get<FileDialog>(main, "openFileDialog1").FileName = path;
+				string title = null;
+				Gui.modal(() => Gui.call(main, "button3_Click", null, EventArgs.Empty), f => Gui.press(f, "Open"), f => {
+					title = f.Text;
+					f.Close();
+				});
+				Assert.Equal("Fehlermeldung", title);
+				Assert.Null(Gui.get<VolDataset>(main, "volData"));
+				main.Close();
+			}
 		}
 
 		[Fact]

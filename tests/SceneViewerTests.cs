@@ -197,6 +197,11 @@ namespace vol.tests
 			Application.DoEvents();
 			TransferTests.drag(tp, 100, 1, 100, 0);
 			Assert.NotEqual(opaque, centre(v));
+
+			// closing hides the editor, the button shows it again
+			Gui.get<TransferDlg>(v, "transferDlg").Close();
+			Gui.call(v, "bTransfer_Click", null, EventArgs.Empty);
+			Assert.True(Gui.get<TransferDlg>(v, "transferDlg").Visible);
 			v.Close();
 		}
 	}

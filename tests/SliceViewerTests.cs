@@ -155,6 +155,21 @@ namespace vol.tests
 		}
 
 		[Fact]
+		public void startsWithoutADatasetAndStretchesGrayTexturesOverTheByteRange()
+		{
+			SliceViewer v = new SliceViewer();
+			v.Show();
+			Application.DoEvents();
+			v.Close();
+
+			Texture2D gray = new Texture2D(3, 1, Texture2D.GRAY, new byte[]{50, 100, 150});
+			gray.strechGrayValues2();
+			Assert.Equal(0, gray.getData()[0]);
+			Assert.InRange(gray.getData()[1], 126, 128);
+			Assert.InRange(gray.getData()[2], 254, 255);
+		}
+
+		[Fact]
 		public void transferEditorReRendersTheSlice()
 		{
 			SliceViewer v = open(data);

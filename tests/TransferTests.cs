@@ -75,6 +75,15 @@ namespace vol.tests
 			Assert.Equal(1000, tf.getKeys()[2]);
 			Assert.InRange(tf.evaluate(1000)[3], 0.15f, 0.25f);
 
+			// an inner knob dragged onto an end knob's key stops beside it
+			int[] from = pos(tp, tf.getKeys()[1], tf.getKnobsRef()[1].getDataRef()[3]), edge = pos(tp, -100, 0.5f);
+			Gui.call(tp, "OnMouseDown", Gui.mouse(MouseButtons.Left, from[0], from[1]));
+			Gui.call(tp, "OnMouseMove", Gui.mouse(MouseButtons.Left, edge[0], edge[1]));
+			Gui.call(tp, "OnMouseMove", Gui.mouse(MouseButtons.Left, edge[0], edge[1]));
+			Gui.call(tp, "OnMouseUp", Gui.mouse(MouseButtons.Left, edge[0], edge[1]));
+			Assert.Equal(3, tf.getKeys().Distinct().Count());
+			Assert.Equal(new float[]{0, 0, 0, 1}, tf.evaluate(0));
+
 			click(tp, MouseButtons.Middle, tf.getKeys()[1], tf.getKnobsRef()[1].getDataRef()[3]);
 			click(tp, MouseButtons.Middle, 0, 1);
 			Assert.Equal(new float[]{0, 1000}, tf.getKeys());
@@ -99,6 +108,7 @@ namespace vol.tests
 		public void closingHidesTheDialog()
 		{
 			TransferDlg dlg = new TransferDlg();
+			dlg.Owner = new Form();
 			shown(dlg);
 			dlg.Close();
 			Assert.False(dlg.Visible);
@@ -126,6 +136,14 @@ namespace vol.tests
 			Assert.Equal(new float[]{0, 400, 1000, 2000}, other.getKeys());
 			Assert.Equal(2000, other.getMaxVal());
 			Assert.Equal(new float[]{1, 0, 0, 0.5f}, other.evaluate(400));
+
+			// a function made with no arguments spans 0..100 and takes the loaded channel count
+			LinearFkt plain = new LinearFkt();
+			plain.insert(50, new float[]{1, 0, 0, 0.5f});
+			Assert.Equal(new float[]{0.5f, 0, 0, 0.75f}, plain.evaluate(25));
+			new LinearFkt(0, 100, new float[]{0}, new float[]{1}).save(file);
+			plain.load(file);
+			Assert.Equal(new float[]{0.5f}, plain.evaluate(50));
 		}
 	}
 }

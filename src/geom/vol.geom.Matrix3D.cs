@@ -126,9 +126,9 @@ namespace vol.geom
         {
             // The move sits in the fourth column, so only inputs with w nonzero are moved, scaled
             // by w. Example: point (1,2,3,1) with dx=5 gives x=6; direction (1,2,3,0) stays.
-            Vector3D v0=new Vector3D(0,0,0,dx);
-            Vector3D v1=new Vector3D(0,0,0,dy);
-            Vector3D v2=new Vector3D(0,0,0,dz);
+            Vector3D v0=new Vector3D(1,0,0,dx);
+            Vector3D v1=new Vector3D(0,1,0,dy);
+            Vector3D v2=new Vector3D(0,0,1,dz);
             return new Matrix3D(v0,v1,v2);
         }
 
@@ -187,16 +187,15 @@ namespace vol.geom
             double w2=w.getZ();
 
             // Length of the axis part in the y-z plane; zero means the axis lies on the x-axis,
-            // handled by a plain rotateX.
+            // handled by a plain rotateX, turned back for the negative x-axis.
             double val=Math.Sqrt(w1*w1+w2*w2);
             if (val==0)
-                return Matrix3D.rotateX(phi);
+                return Matrix3D.rotateX(w0<0 ? -phi : phi);
 
-            // Angle about x that brings the axis into the x-z plane; val>0 here, and w2/val lies
-            // in [-1,1] after norm.
-            double altpsi=Math.Acos(w2/val);
-            // Angle between the axis and the y-z plane, from the y-z length of the unit axis.
-            double delta=Math.Acos(val);
+            // Signed angle about x that brings the axis into the x-z plane, onto positive z.
+            double altpsi=Math.Atan2(w1,w2);
+            // Signed angle between the axis and the y-z plane, positive for a positive x part.
+            double delta=Math.Atan2(w0,val);
 
             Matrix3D rotX1=Matrix3D.rotateX(altpsi);
             Matrix3D rotY1=Matrix3D.rotateY(-delta);

@@ -81,8 +81,7 @@ namespace vol.geom
 
         public void setZ(float val)
         {
-            // Writes coord[3], the w component, not z.
-            this.coord[3]=val;
+            this.coord[2]=val;
         }
 
         public Vector3D copy()
@@ -201,9 +200,9 @@ namespace vol.geom
         /// </summary>
         public void norm()
         {
-            // A vector with nonzero w but zero x,y,z passes this check while length() is 0; 1/0
-            // then yields infinity and the result holds NaN.
-            if (!isNull())
+            // A vector with zero x,y,z, a point at the origin too, has no direction and stays as
+            // it is.
+            if (length()!=0)
             {
                 // mult resets w to 0, so a normed vector is always a direction. Example: (3,4,0)
                 // becomes (0.6,0.8,0,0).

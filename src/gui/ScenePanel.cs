@@ -393,10 +393,9 @@ namespace vol.gui
 
         //----- switch back -----       
         rc.setImgResolution(64,64);
-        // This restores a sample rate of 15, not the 20 the MIP, compositing and average shaders
-        // are built with, so the rate after a high-quality render can differ from the initial one.
-        shader.setSampleRate(15);
-        shader.setSampleMode(1);
+        // Restores the rate the shader is built with: 15 for first hit, 20 for the others.
+        shader.setSampleRate(shader is FirstHit ? 15 : 20);
+        shader.setSampleMode(Shader.NEAREST);
 
         //----- notify parent -----
         SceneViewer viewer=(SceneViewer)this.Parent;
@@ -457,6 +456,7 @@ namespace vol.gui
         vol.geom.Vector3D p0=c.getPos();
         vol.geom.Vector3D[] cameraExtends=c.getViewExtend(vp);
         GL.glEnable(GL.GL_TEXTURE_2D);
+        GL.glEnable(GL.GL_BLEND);
         GL.glBlendFunc(GL.GL_SRC_ALPHA,GL.GL_ONE_MINUS_SRC_ALPHA);       
         GL.glBindTexture(GL.GL_TEXTURE_2D,(uint)tex.getID());
         //----- load image into texture memory -----
@@ -635,10 +635,9 @@ namespace vol.gui
       {
         if(this.viewMode==IMAGE)
         {
-          // Wheel up shrinks the view plane by 0.5 on each side, which zooms in. There is no lower
-          // bound, so the size can reach zero or go negative.
+          // Wheel up shrinks the view plane by 0.5 on each side, which zooms in, down to 0.5.
           if(e.Delta>0)
-            vp.setSize(vp.getWidth()-0.5f,vp.getHeight()-0.5f);
+            vp.setSize(Math.Max(0.5f,vp.getWidth()-0.5f),Math.Max(0.5f,vp.getHeight()-0.5f));
           else
             vp.setSize(vp.getWidth()+0.5f,vp.getHeight()+0.5f);
           this.refreshImage();

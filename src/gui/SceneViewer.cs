@@ -85,6 +85,7 @@ namespace vol.gui
 		    TransferPanel tp = new TransferPanel((LinearFkt) scenePanel.getTransferFktRef(),scenePanel); 
 		    transferDlg = new TransferDlg(tp);
 		    transferDlg.Owner = this;
+		    transferDlg.Closing += new System.ComponentModel.CancelEventHandler(this.transferDlg_Closing);
 		    scenePanel.Focus();
 		}
 		

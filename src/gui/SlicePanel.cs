@@ -162,6 +162,8 @@ namespace vol.gui
 
 		public override void glDraw()
 		{	
+			// Without a dataset there is no slice to draw.
+			if(sc==null) return;
 		
 			CsGL.OpenGL.OpenGL.glClear(CsGL.OpenGL.OpenGL.GL_COLOR_BUFFER_BIT);
 			CsGL.OpenGL.OpenGL.glMatrixMode(CsGL.OpenGL.OpenGL.GL_MODELVIEW);
@@ -232,7 +234,7 @@ namespace vol.gui
 	    
 		protected override void InitGLContext()
 		{
-			
+			if(sc==null) return;
 			CsGL.OpenGL.OpenGL.glClearColor(0.0f, 0.0f, 0.0f, 1.0f);
 			CsGL.OpenGL.OpenGL.glViewport(0,0,(int)Width, (int)Height);
 			CsGL.OpenGL.OpenGL.glMatrixMode( CsGL.OpenGL.OpenGL.GL_PROJECTION );

@@ -53,8 +53,8 @@ namespace vol.gui
             // Required for Windows Form Designer support
             //
             InitializeComponent();
-            // Runs before any volume is loaded, so it reads sizes through volData, which this
-            // constructor never assigns.
+            // Runs before any volume is loaded; with no volData the status bar keeps its
+            // placeholder text.
             printStatusBar();
 
             slicePanel = new SlicePanel();
@@ -97,6 +97,7 @@ namespace vol.gui
                                                   slicePanel);
             transferDlg      = new TransferDlg(tf);
             transferDlg.Owner = this;
+            transferDlg.Closing += new System.ComponentModel.CancelEventHandler(this.transferDlg_Closing);
             // Gives the slice view keyboard focus at start instead of a button in the option
             // panel.
             slicePanel.Focus();
@@ -104,9 +105,10 @@ namespace vol.gui
 
         /// <summary>
         /// Fills the volume size, texture size and current slice fields from volData and the slice
-        /// controller, so both must exist when it runs.
+        /// controller; without a dataset it leaves them as they are.
         /// </summary>
         private void printStatusBar(){
+            if (volData == null || slicePanel == null) return;
             pDataRes.Text = "volume: " + volData.getWidth()
                 + " x " + volData.getHeight() + " x " 
                 + volData.getDepth();

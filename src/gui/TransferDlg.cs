@@ -142,9 +142,12 @@ public class TransferDlg : System.Windows.Forms.Form
 
 	private void TransferDlg_Closing(object sender, System.ComponentModel.CancelEventArgs e)
 	{
-        // Closing only hides the form. The owning viewer shows this one instance again each time.
-        Hide();
-        e.Cancel = true;
+        // Closing only hides an owned form. The owning viewer shows this one instance again each
+        // time; a dialog run on its own closes.
+        if(Owner != null){
+            Hide();
+            e.Cancel = true;
+        }
 	}
 
 	
@@ -169,7 +172,11 @@ public class TransferDlg : System.Windows.Forms.Form
         // Saving happens only when the user confirms a file name. Cancelling leaves the transfer
         // function and the disk untouched.
         if(saveFileDialog1.ShowDialog() == DialogResult.OK){
-            tfPanel.save(saveFileDialog1.FileName);
+            try{
+                tfPanel.save(saveFileDialog1.FileName);
+            }catch(Exception){
+                MessageBox.Show("Fehler beim Speichern!", "Fehlermeldung");
+            }
         }
     }
 
@@ -178,7 +185,11 @@ public class TransferDlg : System.Windows.Forms.Form
         // A transfer function is loaded only after the user confirms a file. The choice is not
         // limited to .tf files, since the filter also allows all files.
         if(openFileDialog1.ShowDialog() == DialogResult.OK){
-            tfPanel.load(openFileDialog1.FileName);
+            try{
+                tfPanel.load(openFileDialog1.FileName);
+            }catch(Exception){
+                MessageBox.Show("Fehler beim Öffnen!", "Fehlermeldung");
+            }
         }
     }
 }

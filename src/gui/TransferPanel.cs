@@ -91,7 +91,10 @@ namespace vol.gui {
 				calcMappingMatrizes();
 				
 				// The bitmap spans the whole panel, so OnPaint can copy it in a single DrawImage
-				// call.
+				// call; the previous one is released.
+				if(buffer != null) {
+					buffer.Dispose();
+				}
 				buffer = new Bitmap(this.Width  , this.Height);
 				render();
 				this.Refresh();
@@ -342,7 +345,7 @@ namespace vol.gui {
 					newKey = Math.Min(tf.getMaxVal(), Math.Max(tf.getMinVal(), mapToKey(e.X, kx0, kw)));
 				}
 				tf.update(dragKey, newKey, data);
-				dragKey = newKey;
+				dragKey = dragKnob.getKey();
 				mouseDragged = true;
 				render();
 				this.Refresh();

@@ -451,6 +451,11 @@ namespace vol.gui
                 // Decimal megabytes: 2,500,000 bytes shows as 2.5 MB.
                 lSize.Text = "" + (fi.Length / 1e6f) + " MB";
                 int[] header = VolDataset.readHeader(openFileDialog1.FileName);
+                if (header == null)
+                {
+                    MessageBox.Show("Fehler beim Öffnen!", "Fehlermeldung");
+                    return;
+                }
                 lWidth.Text = "" + header[0];
                 lHeight.Text = "" + header[1];
                 lDepth.Text = "" + header[2];

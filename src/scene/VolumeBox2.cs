@@ -54,13 +54,7 @@ namespace vol.scene
 			trSideVectors[1]=new Vector3D(0,1,0);
 			trSideVectors[2]=new Vector3D(0,0,1);
 
-			// These rows only seed mappingMatrix; the default box has no dataset and no later call
-			// to calcMappingMatrix replaces them.
-			Vector3D row0=new Vector3D(1/wd*width,0,0);
-			Vector3D row1=new Vector3D(1/hd*height,0,0);
-			Vector3D row2=new Vector3D(1/dd*depth,0,0);
-			mappingMatrix=new Matrix3D(row0,row1,row2);
-			mappingInvMatrix=new Matrix3D();
+			calcMappingMatrix();
 		}
 
 		/// <summary>

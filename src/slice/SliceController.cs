@@ -58,6 +58,10 @@ namespace vol.slice
 				// depth by height.
 				slice = texRender.renderSliceX(resZ, resY, cnt);
 			}
+			if(contrast)
+			{
+				highContrast();
+			}
 		}
 
 		public void scaleResolution(float sx, float sy, float sz)

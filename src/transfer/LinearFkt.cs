@@ -20,7 +20,7 @@ namespace vol.transfer
 		private TransferKnob[] knobs = null;
 
 
-		public LinearFkt()
+		public LinearFkt() : this(0, 100)
 		{
 		}
 
@@ -128,9 +128,9 @@ namespace vol.transfer
 			{
 				int oldPos = getKnobIndex(oldKey);
 		
-				// End knobs cannot be moved; only inner knobs can be rekeyed, then bubbled down or
-				// up into order.
-				if(oldPos>0 && oldPos<cnt-1)
+				// End knobs cannot be moved; only inner knobs can be rekeyed, onto a key no other
+				// knob has, then bubbled down or up into order.
+				if(oldPos>0 && oldPos<cnt-1 && !exists(newKey))
 				{
 					knobs[oldPos].setKey(newKey);
 					knobs[oldPos].setDataRef(data);
@@ -228,9 +228,10 @@ namespace vol.transfer
 
 		public void save(string filename)
 		{
+			Stream stream = null;
 			try
 			{
-				Stream stream = new FileStream(filename, FileMode.Create);
+				stream = new FileStream(filename, FileMode.Create);
 				BinaryFormatter bFormatter = new BinaryFormatter();
 				bFormatter.Serialize(stream, this);
 				stream.Close();
@@ -238,14 +239,21 @@ namespace vol.transfer
 			catch (IOException e)
 			{
 				System.Console.WriteLine(e.ToString());
+				throw;
+			}
+			finally
+			{
+				if(stream!=null)
+					stream.Close();
 			}
 		}
 
 		public void load(string filename)
 		{
+			Stream stream = null;
 			try
 			{
-				Stream stream = new FileStream(filename, FileMode.Open);
+				stream = new FileStream(filename, FileMode.Open, FileAccess.Read);
 				BinaryFormatter bFormatter = new BinaryFormatter();
 				// Restricts deserialisation to this function, knobs and float arrays; any other
 				// type throws.
@@ -261,6 +269,7 @@ namespace vol.transfer
 
 					if(minVal==tMin && maxVal==tMax)
 					{
+						dim = t.dim;
 						cnt = t.getKnobCnt();
 						// Same range: the loaded knobs are taken over as they are.
 						knobs = t.getKnobsRef();
@@ -285,6 +294,12 @@ namespace vol.transfer
 			catch (Exception e)
 			{
 				System.Console.WriteLine(e.ToString());
+				throw;
+			}
+			finally
+			{
+				if(stream!=null)
+					stream.Close();
 			}
 		}
 
