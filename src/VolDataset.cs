@@ -86,9 +86,9 @@ namespace vol {
 			// still unread after this chunk.
 			long remainingBytes = state.baseStream.Length - state.baseStream.Position;
 			Console.WriteLine("remaining: " + remainingBytes);
-			float context = (float)state.baseStream.Position / (float)state.baseStream.Length * 100f;
+			float progress = (float)state.baseStream.Position / (float)state.baseStream.Length * 100f;
 			if (state.volPack != null) {
-				state.volPack.setLoadingProgress((int)context);
+				state.volPack.setLoadingProgress((int)progress);
 			}
 				
 			// should we continue reading ?
@@ -334,12 +334,12 @@ namespace vol {
 			float tmpGrad = 0f;
 			gradMaxVal = 0f;
 			gradMinVal = 100000f;
-			float ctx = width * height * depth;
-			float ptx = 0;
+			float voxelCnt = width * height * depth;
+			float doneCnt = 0;
 			
 			for (int x = 0; x < width; x++) {
 				if (volPack != null) {
-					volPack.setLoadingProgress((int)((float)ptx / ctx * 100));
+					volPack.setLoadingProgress((int)((float)doneCnt / voxelCnt * 100));
 					// Pumps the message loop per x slice so the progress bar repaints during this
 					// synchronous pass.
 					Application.DoEvents();
@@ -355,7 +355,7 @@ namespace vol {
 						if (tmpGrad < gradMinVal) {
 							gradMinVal = tmpGrad;
 						}
-						ptx = ptx + 1;
+						doneCnt = doneCnt + 1;
 					}
 				}
 			}	

@@ -193,18 +193,18 @@ namespace vol.geom
                 return Matrix3D.rotateX(w0<0 ? -phi : phi);
 
             // Signed angle about x that brings the axis into the x-z plane, onto positive z.
-            double altpsi=Math.Atan2(w1,w2);
+            double psi=Math.Atan2(w1,w2);
             // Signed angle between the axis and the y-z plane, positive for a positive x part.
             double delta=Math.Atan2(w0,val);
 
-            Matrix3D rotX1=Matrix3D.rotateX(altpsi);
+            Matrix3D rotX1=Matrix3D.rotateX(psi);
             Matrix3D rotY1=Matrix3D.rotateY(-delta);
 
             Console.WriteLine("rotX1: "+rotX1);
             Console.WriteLine("rotY1: "+rotY1);
             
 
-            Matrix3D rotX2=Matrix3D.rotateX(-altpsi);
+            Matrix3D rotX2=Matrix3D.rotateX(-psi);
             Matrix3D rotY2=Matrix3D.rotateY(delta);
             Console.WriteLine("rotX2: "+rotX2);
             Console.WriteLine("rotY2: "+rotY2);

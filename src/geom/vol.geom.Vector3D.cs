@@ -113,13 +113,13 @@ namespace vol.geom
         /// <returns></returns>
         public Vector3D add(Vector3D v)
         {
-            float[] oldv=v.getCoordRef();
+            float[] vCoord=v.getCoordRef();
             float[] vals=new float[DIM+1];
             // All four components are added, so point plus direction keeps w=1, while point plus
             // point gives w=2.
             for (int i=0; i<DIM+1; i++)
             {
-                vals[i]=coord[i]+oldv[i];    
+                vals[i]=coord[i]+vCoord[i];    
             }
             return new Vector3D(vals);
         }
@@ -131,9 +131,9 @@ namespace vol.geom
         /// <returns></returns>
         public Vector3D diff(Vector3D v)
         {
-            float[] oldv=v.getCoordRef();
+            float[] vCoord=v.getCoordRef();
             // Point minus point gives w=0, a direction.
-            return new Vector3D(coord[0]-oldv[0],coord[1]-oldv[1],coord[2]-oldv[2],coord[3]-oldv[3]);
+            return new Vector3D(coord[0]-vCoord[0],coord[1]-vCoord[1],coord[2]-vCoord[2],coord[3]-vCoord[3]);
         }
 
         /// <summary>
@@ -144,11 +144,11 @@ namespace vol.geom
         public float dotProd(Vector3D v)
         {
             float sum=0;
-            float[] oldv=v.getCoordRef();
+            float[] vCoord=v.getCoordRef();
             // w is left out; only the spatial part counts.
             for (int i=0; i<DIM; i++)
             {
-                sum+=coord[i]*oldv[i];
+                sum+=coord[i]*vCoord[i];
             }
             return sum;
         }
@@ -160,10 +160,10 @@ namespace vol.geom
         /// <returns></returns>
         public Vector3D crossProd(Vector3D v)
         {
-            float[] oldv=v.getCoordRef();
-            float x=coord[1]*oldv[2]-oldv[1]*coord[2];
-            float y=coord[2]*oldv[0]-oldv[2]*coord[0];
-            float z=coord[0]*oldv[1]-oldv[0]*coord[1];
+            float[] vCoord=v.getCoordRef();
+            float x=coord[1]*vCoord[2]-vCoord[1]*coord[2];
+            float y=coord[2]*vCoord[0]-vCoord[2]*coord[0];
+            float z=coord[0]*vCoord[1]-vCoord[0]*coord[1];
 
             // The product is a direction, so w is 0.
             return new Vector3D(x,y,z,0);

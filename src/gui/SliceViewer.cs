@@ -93,9 +93,9 @@ namespace vol.gui
 
             // The editor panel gets the slice panel's own transfer function object, so edits in
             // the dialog reach the displayed slices.
-            TransferPanel tf = new TransferPanel((vol.transfer.LinearFkt) slicePanel.getTransferFktRef(),
+            TransferPanel tp = new TransferPanel((vol.transfer.LinearFkt) slicePanel.getTransferFktRef(),
                                                   slicePanel);
-            transferDlg      = new TransferDlg(tf);
+            transferDlg      = new TransferDlg(tp);
             transferDlg.Owner = this;
             transferDlg.Closing += new System.ComponentModel.CancelEventHandler(this.transferDlg_Closing);
             // Gives the slice view keyboard focus at start instead of a button in the option

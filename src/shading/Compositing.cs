@@ -26,11 +26,11 @@ namespace vol.shading
 		public float[] shade(Vector3D entry,Vector3D exit){
 			Vector3D evector=exit.diff(entry);
 			Vector3D pos=entry.copy();
-			float c=0;	// the intensity accumulator for ray length
+			float c=0;	// the sampled intensity
 			int height=volData.getHeight()-1;
 			float[] result=new float[4];
 
-			float[] fallBack={0, 0, 0}, alpha={0,0,0};
+			float[] fallBack={0, 0, 0}, color={0,0,0};
 			float accumulator=0, sf=0;
 
 			// Front-to-back compositing: each sample adds its colour weighted by its opacity and
@@ -66,15 +66,15 @@ namespace vol.shading
 				}
 
 				// absorbtion
-				alpha[0]+=(1-accumulator)*result[0]*sf;
-				alpha[1]+=(1-accumulator)*result[1]*sf;
-				alpha[2]+=(1-accumulator)*result[2]*sf;
+				color[0]+=(1-accumulator)*result[0]*sf;
+				color[1]+=(1-accumulator)*result[1]*sf;
+				color[2]+=(1-accumulator)*result[2]*sf;
 				// Example: opacities 0.5 then 0.5 leave accumulator at 0.5, then 0.75.
 				accumulator+=(1-accumulator)*sf;
 
 				// falls der Opaque Wert erreicht wird, kein Sample zusätzlich in Betracht ziehen
 				if(accumulator>=1){
-					result=new float[]{alpha[0],alpha[1],alpha[2],1};
+					result=new float[]{color[0],color[1],color[2],1};
 					return result;
 				}
 
@@ -83,11 +83,11 @@ namespace vol.shading
 			}
 
 			// fallBack value
-			alpha[0]+=(1-accumulator)*fallBack[0];
-			alpha[1]+=(1-accumulator)*fallBack[1];
-			alpha[2]+=(1-accumulator)*fallBack[2];
+			color[0]+=(1-accumulator)*fallBack[0];
+			color[1]+=(1-accumulator)*fallBack[1];
+			color[2]+=(1-accumulator)*fallBack[2];
 
-			return new float[]{alpha[0],alpha[1],alpha[2],1};
+			return new float[]{color[0],color[1],color[2],1};
 		}
 		public void setGradientDependency(bool enabled){
 			this.gradients=enabled;

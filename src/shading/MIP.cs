@@ -19,7 +19,7 @@ namespace vol.shading
 			Vector3D evector=exit.diff(entry);
 			Vector3D pos=entry.copy();
 			float c=0;	// the sampled intensity
-			float minVal=volData.getMinVal();	// the current maximum intensity
+			float maxVal=volData.getMinVal();	// the current maximum intensity
 			float[] result=new float[4];
 
 			// Grundsätzlicher Ablauf
@@ -27,13 +27,13 @@ namespace vol.shading
 				// sample current intensity in pos
 				c=getSampleIntensity(pos);
 				// exchange current with new maximum
-				if(c>minVal){
-					minVal=c;
+				if(c>maxVal){
+					maxVal=c;
 				}
 				pos=entry.add(evector.mult((i+1)*dt));
 			}
 			// sample the transfer function for the maximum intensity
-			result=tf.evaluate(minVal);
+			result=tf.evaluate(maxVal);
 			result[3]=1;
 			if(phong!=null){
 				// Lighting uses the last sample position, not where the maximum was found.

@@ -73,19 +73,19 @@ namespace vol.shading
 
 			// Lambert factor, clamped at 0 so faces turned away from the light get no diffuse
 			// term.
-			float spec2 = norm.dotProd(l);
-			if(spec2<0)
-				spec2 = 0;
-			Vector3D diff2 = new Vector3D(c.getX()*diff.getX()*spec2, c.getY()*diff.getY()*spec2, c.getZ()*diff.getZ()*spec2);
+			float diffFactor = norm.dotProd(l);
+			if(diffFactor<0)
+				diffFactor = 0;
+			Vector3D diff2 = new Vector3D(c.getX()*diff.getX()*diffFactor, c.getY()*diff.getY()*diffFactor, c.getZ()*diff.getZ()*diffFactor);
 
-			float spec3 = norm.dotProd(h);
-			if(spec3<0)
-				spec3 = 0;
+			float specFactor = norm.dotProd(h);
+			if(specFactor<0)
+				specFactor = 0;
 			// Shininess exponent: with alpha 20, a cosine of 0.9 drops to about 0.12, so
 			// highlights stay narrow.
-			spec3 = (float)Math.Pow(spec3, alpha);
-			Vector3D spec4 = new Vector3D(c.getX()*spec.getX()*spec3, c.getY()*spec.getY()*spec3, c.getZ()*spec.getZ()*spec3);
-			pix = amb2.add(diff2).add(spec4);
+			specFactor = (float)Math.Pow(specFactor, alpha);
+			Vector3D spec2 = new Vector3D(c.getX()*spec.getX()*specFactor, c.getY()*spec.getY()*specFactor, c.getZ()*spec.getZ()*specFactor);
+			pix = amb2.add(diff2).add(spec2);
 
 			float[] coord = pix.getCoordRef();
 			// Only the upper bound is clamped; negative inputs pass through unchanged.
@@ -117,17 +117,17 @@ namespace vol.shading
 
 			Vector3D amb2 = new Vector3D(c.getX()*amb.getX(), c.getY()*amb.getY(), c.getZ()*amb.getZ());
 
-			float spec2 = normal.dotProd(l);
-			if(spec2<0)
-				spec2 = 0;
-			Vector3D diff2 = new Vector3D(c.getX()*diff.getX()*spec2, c.getY()*diff.getY()*spec2, c.getZ()*diff.getZ()*spec2);
+			float diffFactor = normal.dotProd(l);
+			if(diffFactor<0)
+				diffFactor = 0;
+			Vector3D diff2 = new Vector3D(c.getX()*diff.getX()*diffFactor, c.getY()*diff.getY()*diffFactor, c.getZ()*diff.getZ()*diffFactor);
 
-			float spec3 = normal.dotProd(h);
-			if(spec3<0)
-				spec3 = 0;
-			spec3 = (float)Math.Pow(spec3, alpha);
-			Vector3D spec4 = new Vector3D(c.getX()*spec.getX()*spec3, c.getY()*spec.getY()*spec3, c.getZ()*spec.getZ()*spec3);
-			pix = amb2.add(diff2).add(spec4);
+			float specFactor = normal.dotProd(h);
+			if(specFactor<0)
+				specFactor = 0;
+			specFactor = (float)Math.Pow(specFactor, alpha);
+			Vector3D spec2 = new Vector3D(c.getX()*spec.getX()*specFactor, c.getY()*spec.getY()*specFactor, c.getZ()*spec.getZ()*specFactor);
+			pix = amb2.add(diff2).add(spec2);
 
 			float[] coord = pix.getCoordRef();
 			for(int i=0; i<coord.Length; i++)

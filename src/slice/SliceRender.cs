@@ -78,7 +78,7 @@ namespace vol.slice
 
 			// Y and X slices flip their depth coordinate against the last depth index so depth
 			// runs the other way on screen.
-			float max3 = volData.getDepth()-1;
+			float maxZ = volData.getDepth()-1;
 
 			float val = 0;
 			float x = minX;
@@ -97,18 +97,18 @@ namespace vol.slice
 						if(axis==Z)
 							val = volData.getVal((int)Math.Round(x), (int)Math.Round(y), slice);
 						else if(axis==Y)
-							val = volData.getVal((int)Math.Round(x), slice, (int)Math.Round(max3-y));
+							val = volData.getVal((int)Math.Round(x), slice, (int)Math.Round(maxZ-y));
 						else if(axis==X)
-							val = volData.getVal(slice, (int)Math.Round(y), (int)Math.Round(max3-x));
+							val = volData.getVal(slice, (int)Math.Round(y), (int)Math.Round(maxZ-x));
 					}
 					else
 					{
 						if(axis==Z)
 							val = volData.getTrilinearVal(x,y,slice);
 						else if(axis==Y)
-							val = volData.getTrilinearVal(x, slice, max3-y);
+							val = volData.getTrilinearVal(x, slice, maxZ-y);
 						else if(axis==X)
-							val = volData.getTrilinearVal(slice, y, max3-x);
+							val = volData.getTrilinearVal(slice, y, maxZ-x);
 					}
 
 					// tf.evaluate returns null outside its range, which would fail at the pixel
