@@ -106,7 +106,7 @@ namespace vol.tests
 				main.Show();
 			}
 			get<FileDialog>(main, "openFileDialog1").FileName = path;
-			modal(() => call(main, "button3_Click", null, EventArgs.Empty), f => press(f, path == null ? "Cancel" : "Open"));
+			modal(() => call(main, "bLoadData_Click", null, EventArgs.Empty), f => press(f, path == null ? "Cancel" : "Open"));
 			if(path != null)
 				pump(() => get<Button>(main, "bSceneViewer").Enabled);
 			return main;

@@ -51,7 +51,7 @@ namespace vol.tests
 				main.Show();
 				Gui.get<FileDialog>(main, "openFileDialog1").FileName = path;
 				string title = null;
-				Gui.modal(() => Gui.call(main, "button3_Click", null, EventArgs.Empty), f => Gui.press(f, "Open"), f => {
+				Gui.modal(() => Gui.call(main, "bLoadData_Click", null, EventArgs.Empty), f => Gui.press(f, "Open"), f => {
 					title = f.Text;
 					f.Close();
 				});

@@ -74,7 +74,7 @@ namespace vol.tests
 			// trilinear samples between background voxels stay at the minimum
 			SceneViewer v = open(Gui.ball(40, 30, 18));
 			Gui.get<RadioButton>(v, "rbComp").Checked = true;
-			Gui.call(v, "button1_Click_1", null, EventArgs.Empty);
+			Gui.call(v, "bImage_Click", null, EventArgs.Empty);
 			Assert.Equal(256, panel(v).getTexRef().getWidth());
 			Assert.Equal("res: 256 x 256", Gui.text(v, "pImageRes"));
 			Assert.StartsWith("time: ", Gui.text(v, "pTime"));
@@ -133,7 +133,7 @@ namespace vol.tests
 			Gui.call(p, "OnMouseUp", Gui.mouse(MouseButtons.Right, 1, 1));
 			Assert.Equal(new System.Drawing.RectangleF(0, 0, 64, 64), new System.Drawing.RectangleF(z.getX(), z.getY(), z.getWidth(), z.getHeight()));
 
-			Gui.call(v, "button2_Click_1", null, EventArgs.Empty);
+			Gui.call(v, "bToggleView_Click", null, EventArgs.Empty);
 			Assert.Equal(ScenePanel.SCENE, p.getViewMode());
 			Assert.Equal("imgView", Gui.text(v, "bToggleView"));
 			p.Refresh();

@@ -215,7 +215,7 @@ namespace vol.gui
 			this.cShading.Size = new System.Drawing.Size(64, 24);
 			this.cShading.TabIndex = 1;
 			this.cShading.Text = "shading";
-			this.cShading.CheckedChanged += new System.EventHandler(this.cInvert_CheckedChanged);
+			this.cShading.CheckedChanged += new System.EventHandler(this.cShading_CheckedChanged);
 			// 
 			// cGradient
 			// 
@@ -225,7 +225,7 @@ namespace vol.gui
 			this.cGradient.Size = new System.Drawing.Size(64, 24);
 			this.cGradient.TabIndex = 0;
 			this.cGradient.Text = "gradient";
-			this.cGradient.CheckedChanged += new System.EventHandler(this.cTrilinear_CheckedChanged);
+			this.cGradient.CheckedChanged += new System.EventHandler(this.cGradient_CheckedChanged);
 			// 
 			// bTransfer
 			// 
@@ -244,8 +244,8 @@ namespace vol.gui
 			this.bImage.Size = new System.Drawing.Size(64, 23);
 			this.bImage.TabIndex = 11;
 			this.bImage.Text = "image";
-			this.bImage.Click += new System.EventHandler(this.button1_Click_1);
-			this.bImage.MouseHover += new System.EventHandler(this.button1_MouseHover);
+			this.bImage.Click += new System.EventHandler(this.bImage_Click);
+			this.bImage.MouseHover += new System.EventHandler(this.bImage_MouseHover);
 			// 
 			// groupBox2
 			// 
@@ -304,7 +304,7 @@ namespace vol.gui
 			this.bToggleView.Size = new System.Drawing.Size(64, 23);
 			this.bToggleView.TabIndex = 8;
 			this.bToggleView.Text = "sceView";
-			this.bToggleView.Click += new System.EventHandler(this.button2_Click_1);
+			this.bToggleView.Click += new System.EventHandler(this.bToggleView_Click);
 			this.bToggleView.MouseHover += new System.EventHandler(this.bToggleView_MouseHover);
 			// 
 			// groupBox1
@@ -338,7 +338,7 @@ namespace vol.gui
 			this.rbAverage.Size = new System.Drawing.Size(64, 24);
 			this.rbAverage.TabIndex = 2;
 			this.rbAverage.Text = "Average";
-			this.rbAverage.CheckedChanged += new System.EventHandler(this.radioButton3_CheckedChanged);
+			this.rbAverage.CheckedChanged += new System.EventHandler(this.rbAverage_CheckedChanged);
 			// 
 			// rbComp
 			// 
@@ -347,7 +347,7 @@ namespace vol.gui
 			this.rbComp.Size = new System.Drawing.Size(64, 24);
 			this.rbComp.TabIndex = 1;
 			this.rbComp.Text = "Compos";
-			this.rbComp.CheckedChanged += new System.EventHandler(this.radioButton2_CheckedChanged);
+			this.rbComp.CheckedChanged += new System.EventHandler(this.rbComp_CheckedChanged);
 			// 
 			// rbFirstHit
 			// 
@@ -356,7 +356,7 @@ namespace vol.gui
 			this.rbFirstHit.Size = new System.Drawing.Size(64, 24);
 			this.rbFirstHit.TabIndex = 0;
 			this.rbFirstHit.Text = "First Hit";
-			this.rbFirstHit.CheckedChanged += new System.EventHandler(this.radioButton1_CheckedChanged);
+			this.rbFirstHit.CheckedChanged += new System.EventHandler(this.rbFirstHit_CheckedChanged);
 			// 
 			// timer1
 			// 
@@ -381,9 +381,9 @@ namespace vol.gui
 			this.Controls.Add(this.statusBar);
 			this.Name = "SceneViewer";
 			this.Text = "SceneViewer build";
-			this.Resize += new System.EventHandler(this.rezise);
-			this.Click += new System.EventHandler(this.SliceViewer_Click);
-			this.Load += new System.EventHandler(this.SliceViewer_Load);
+			this.Resize += new System.EventHandler(this.SceneViewer_Resize);
+			this.Click += new System.EventHandler(this.SceneViewer_Click);
+			this.Load += new System.EventHandler(this.SceneViewer_Load);
 			((System.ComponentModel.ISupportInitialize)(this.pDataRes)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.pImageRes)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.pTime)).EndInit();
@@ -411,7 +411,7 @@ namespace vol.gui
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void rezise(object sender, System.EventArgs e)
+        private void SceneViewer_Resize(object sender, System.EventArgs e)
         {
 
             // Repeats the constructor's layout so the scene keeps clear of the docked panel and
@@ -419,7 +419,7 @@ namespace vol.gui
             scenePanel.SetBounds(0, 0, panel1.Location.X, statusBar.Location.Y);
         }
 
-        private void SliceViewer_Load(object sender, System.EventArgs e)
+        private void SceneViewer_Load(object sender, System.EventArgs e)
         {
 		scenePanel.Focus();	
 		printStatusBar();
@@ -435,7 +435,7 @@ namespace vol.gui
 		    pImageRes.Text = "res: "+width+" x "+height;
 	}
 
-	private void SliceViewer_Click(object sender, System.EventArgs e)
+	private void SceneViewer_Click(object sender, System.EventArgs e)
 	{
 	    scenePanel.Focus();
 	}
@@ -466,7 +466,7 @@ namespace vol.gui
 	    scenePanel.fullScreen();
 	}
 	
-	private void radioButton1_CheckedChanged(object sender, System.EventArgs e)
+	private void rbFirstHit_CheckedChanged(object sender, System.EventArgs e)
 	{
 	     // CheckedChanged fires for both the button losing and the button gaining the check, so
 	     // only the newly checked one sets the method.
@@ -475,7 +475,7 @@ namespace vol.gui
 	     }
 	}
 
-	private void radioButton2_CheckedChanged(object sender, System.EventArgs e)
+	private void rbComp_CheckedChanged(object sender, System.EventArgs e)
 	{
 	    // Gradient calculation is only offered for compositing; leaving compositing also hides the
 	    // gradient slider, while the checkbox keeps its Checked state.
@@ -486,7 +486,7 @@ namespace vol.gui
                 cGradient.Enabled = true;
             }
 	    if(rbComp.Checked) {
-	        // Clearing the checkbox fires cTrilinear_CheckedChanged when it was checked, which
+	        // Clearing the checkbox fires cGradient_CheckedChanged when it was checked, which
 	        // turns gradient calculation off and hides the slider before compositing starts.
 	        cGradient.Checked = false;
 	        // Setting Value from code does not raise Scroll, so the panel keeps its last gradient
@@ -496,21 +496,21 @@ namespace vol.gui
 	    }
 	}
 	
-	private void radioButton3_CheckedChanged(object sender, System.EventArgs e)
+	private void rbAverage_CheckedChanged(object sender, System.EventArgs e)
 	{
 	    if(rbAverage.Checked) {
 	       scenePanel.setRenderMethod(ScenePanel.method.AVERAGE);
 	     }
 	}
 
-	private void cTrilinear_CheckedChanged(object sender, System.EventArgs e)
+	private void cGradient_CheckedChanged(object sender, System.EventArgs e)
 	{
 	    scenePanel.setGradientCalc(cGradient.Checked);
 	    trackBar1.Visible = cGradient.Checked;
 	}
 
 	
-	private void cInvert_CheckedChanged(object sender, System.EventArgs e)
+	private void cShading_CheckedChanged(object sender, System.EventArgs e)
 	{
 	    scenePanel.setPhongShading(cShading.Checked);
 	}
@@ -556,7 +556,7 @@ namespace vol.gui
 	    }
 	}
 
-	private void button1_Click_1(object sender, System.EventArgs e)
+	private void bImage_Click(object sender, System.EventArgs e)
 	{
 	    // Reset the counter before starting the timer so a new render does not continue the
 	    // previous count; the timer runs until finishedRendering stops it.
@@ -566,7 +566,7 @@ namespace vol.gui
 	    scenePanel.renderHighQuality();
 	}
 
-	private void button2_Click_1(object sender, System.EventArgs e)
+	private void bToggleView_Click(object sender, System.EventArgs e)
 	{
 	    int viewMode = scenePanel.getViewMode();
 	    // Only modes 0 and 1 are toggled; any other mode leaves the view and the button text
@@ -602,7 +602,7 @@ namespace vol.gui
 	    pTime.Text = "time: "+renderTime+"ms";
 	}
 
-	private void button1_MouseHover(object sender, System.EventArgs e)
+	private void bImage_MouseHover(object sender, System.EventArgs e)
 	{
 	    toolTip1.SetToolTip(bImage,"render high quality image");
 	}

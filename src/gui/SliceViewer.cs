@@ -375,7 +375,7 @@ namespace vol.gui
             this.Controls.Add(this.statusBar);
             this.Name = "SliceViewer";
             this.Text = "SliceViewer build";
-            this.Resize += new System.EventHandler(this.rezise);
+            this.Resize += new System.EventHandler(this.SliceViewer_Resize);
             this.Click += new System.EventHandler(this.SliceViewer_Click);
             this.Load += new System.EventHandler(this.SliceViewer_Load);
             ((System.ComponentModel.ISupportInitialize)(this.pDataRes)).EndInit();
@@ -405,7 +405,7 @@ namespace vol.gui
         /// Keeps the slice view bounds in step with the docked panel and bar whenever the window
         /// size changes.
         /// </summary>
-        private void rezise(object sender, System.EventArgs e)
+        private void SliceViewer_Resize(object sender, System.EventArgs e)
         {
             slicePanel.SetBounds(0,0,panel1.Location.X,hSliceBar.Location.Y);
 

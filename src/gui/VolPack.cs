@@ -131,7 +131,7 @@ namespace vol.gui
 			this.bSliceViewer.Size = new System.Drawing.Size(104, 23);
 			this.bSliceViewer.TabIndex = 0;
 			this.bSliceViewer.Text = "Slice Viewer";
-			this.bSliceViewer.Click += new System.EventHandler(this.button1_Click);
+			this.bSliceViewer.Click += new System.EventHandler(this.bSliceViewer_Click);
 			// 
 			// bSceneViewer
 			// 
@@ -162,7 +162,7 @@ namespace vol.gui
 			this.bLoadData.Size = new System.Drawing.Size(104, 23);
 			this.bLoadData.TabIndex = 3;
 			this.bLoadData.Text = "Datensatz laden...";
-			this.bLoadData.Click += new System.EventHandler(this.button3_Click);
+			this.bLoadData.Click += new System.EventHandler(this.bLoadData_Click);
 			// 
 			// groupBox1
 			// 
@@ -422,7 +422,7 @@ namespace vol.gui
 			Application.Run(new VolPack());
 		}
 
-		private void button1_Click(object sender, System.EventArgs e)
+		private void bSliceViewer_Click(object sender, System.EventArgs e)
 		{
 			SliceViewer slice = new SliceViewer(volData, fileName);
 			slice.Show();
@@ -438,7 +438,7 @@ namespace vol.gui
 		/// while loading runs. The VolDataset constructor receives this form and reports back
 		/// through setLoadingProgress and loadingFinished.
 		/// </summary>
-		private void button3_Click(object sender, System.EventArgs e)
+		private void bLoadData_Click(object sender, System.EventArgs e)
 		{
 			if (openFileDialog1.ShowDialog() == DialogResult.OK) 
 			{
