@@ -388,7 +388,7 @@ namespace vol.gui
         //----- create high quality image -----
         rc.setImgResolution(256,256);
         shader.setSampleRate(120);
-        shader.setSampleMode(1);
+        shader.setSampleMode(Shader.TRILINEAR);
         this.refreshImage();
 
         //----- switch back -----       

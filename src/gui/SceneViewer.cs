@@ -569,14 +569,14 @@ namespace vol.gui
 	private void bToggleView_Click(object sender, System.EventArgs e)
 	{
 	    int viewMode = scenePanel.getViewMode();
-	    // Only modes 0 and 1 are toggled; any other mode leaves the view and the button text
+	    // Only scene and image view are toggled; any other mode leaves the view and the button text
 	    // unchanged. The button text names the mode the next click switches to.
-	    if(viewMode == 1) {
-	        scenePanel.setViewMode(0);
+	    if(viewMode == ScenePanel.IMAGE) {
+	        scenePanel.setViewMode(ScenePanel.SCENE);
 	        bToggleView.Text = "imgView";
 	    }
-	    else if(viewMode == 0) {
-	        scenePanel.setViewMode(1);
+	    else if(viewMode == ScenePanel.SCENE) {
+	        scenePanel.setViewMode(ScenePanel.IMAGE);
                 bToggleView.Text = "sceView";
             }
 	    

@@ -71,10 +71,10 @@ namespace vol.gui
 		}
 
 		/// <summary>
-		/// Only modes 0 and 1 are accepted; any other value is ignored without re-rendering.
+		/// Only NEAREST and TRILINEAR are accepted; any other value is ignored without re-rendering.
 		/// </summary>
 		public void setSampleMode(int mode){
-			if(mode==1 || mode==0){
+			if(mode==SliceRender.NEAREST || mode==SliceRender.TRILINEAR){
 				sc.getRender().setSampleMode(mode);
 				sc.render();
 				Refresh();
@@ -125,7 +125,7 @@ namespace vol.gui
 		}
 
 		public void zSlices(){
-			sc.switchTo(0);
+			sc.switchTo(SliceController.Z);
 			// Each axis switch gives new texture extents, so a new Zoom is built for them before
 			// fitting the image at 1:1.
 			zoom = new Zoom(sc.getTexExtend());
@@ -138,7 +138,7 @@ namespace vol.gui
 		}
 
 		public void ySlices(){
-			sc.switchTo(1);
+			sc.switchTo(SliceController.Y);
 			zoom = new Zoom(sc.getTexExtend());
 			zoom.resetExtend();
 			zoom.image11(sc.getTexWidth(), sc.getTexHeight(),Width,Height);
@@ -150,7 +150,7 @@ namespace vol.gui
 		}
 
 		public void xSlices(){
-			sc.switchTo(2);
+			sc.switchTo(SliceController.X);
 			zoom = new Zoom(sc.getTexExtend());
 			zoom.image11(sc.getTexWidth(), sc.getTexHeight(),Width,Height);
 			SliceViewer p = (SliceViewer) Parent;
@@ -281,14 +281,14 @@ namespace vol.gui
 			int stackMode=sc.getSliceStack();
 			float val = 0.0f;
 			
-			// Stack modes 0, 1 and 2 match the axes chosen by zSlices, ySlices and xSlices. For
-			// modes 1 and 2 the screen axis is flipped against the volume depth, so the lookup
+			// The stacks Z, Y and X match the axes chosen by zSlices, ySlices and xSlices. For
+			// Y and X the screen axis is flipped against the volume depth, so the lookup
 			// uses the last depth index minus the mapped coordinate, as SliceRender does.
-			if(stackMode==0){
+			if(stackMode==SliceController.Z){
 				val = volData.getVal2(x,y, sc.getSliceNumber());
-			}else if(stackMode==1){
+			}else if(stackMode==SliceController.Y){
 				val = volData.getVal2(x,sc.getSliceNumber(),volData.getDepth()-1-y);
-			}else if(stackMode==2){
+			}else if(stackMode==SliceController.X){
 				val = volData.getVal2(sc.getSliceNumber(),y,volData.getDepth()-1-x);
 			}
 			

@@ -503,13 +503,11 @@ namespace vol.gui
 
         private void cTrilinear_CheckedChanged(object sender, System.EventArgs e)
         {
-            // Checked selects sample mode 0 and unchecked selects mode 1, the reverse of what the
-            // box order might suggest.
             if(cTrilinear.Checked){
-                slicePanel.setSampleMode(0);
+                slicePanel.setSampleMode(SliceRender.TRILINEAR);
             }
             else{
-                slicePanel.setSampleMode(1);
+                slicePanel.setSampleMode(SliceRender.NEAREST);
             }
         }
 

@@ -32,7 +32,7 @@ namespace vol.raycast
 		}
 
 		public Texture2D render(IShader shader, PhongShader phong){
-			int components = 4;
+			int components = Texture2D.RGBA;
 			// Four bytes per pixel; row i starts at i * width * 4.
 			byte[] buffer  = new byte[width * height * components];
 			float[] color = new float[4];
@@ -72,7 +72,7 @@ namespace vol.raycast
 						
 					}
 
-					for(int k = 0 ; k < 4 ; k++){
+					for(int k = 0 ; k < components ; k++){
 						// Channels are expected in 0..1; 1.0 maps to 255.
 						buffer[bufferInd + k] = (byte)(color[k] * 255);
 					}

@@ -58,7 +58,7 @@ namespace vol.slice
 
 		public Texture2D renderAxisSlice(int resX, int resY, int axis, int slice, RectangleF extend)
 		{
-			int colorMode = 4;
+			int colorMode = Texture2D.RGBA;
 
 			byte[] data = new byte[resX*resY*colorMode];
 			int idx = 0;
