@@ -17,8 +17,6 @@ namespace vol
 		[STAThread]
 		private static void  Main(System.String[] args)
 		{
-			Matrix3D n = new Matrix3D();
-			
 			VolumeBox2 box = new VolumeBox2();
 
 			Vector3D[] p = null;

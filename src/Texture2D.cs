@@ -144,7 +144,7 @@ namespace vol
 				// becomes 0..255.
 				if(div!=0 && div<0xFF)
 				{
-					float factor = (float)0xFF/div; 
+					float factor = 0xFF/div; 
 					for(int i=0; i<data.Length; i++)
 					{
 						data[i] = (byte)((data[i]-minVal)*factor);

@@ -57,7 +57,6 @@ namespace vol {
 			while (db.Position < db.Length - 1) {
 				lb = db.ReadByte();
 				hb = db.ReadByte();
-				tmpVal= 0;
 				// Samples are little-endian: bytes 0x34, 0x12 give 0x1234 = 4660.
 				tmpVal = hb << 8;
 				tmpVal |= lb; 
@@ -86,7 +85,7 @@ namespace vol {
 			// still unread after this chunk.
 			long remainingBytes = state.baseStream.Length - state.baseStream.Position;
 			Console.WriteLine("remaining: " + remainingBytes);
-			float progress = (float)state.baseStream.Position / (float)state.baseStream.Length * 100f;
+			float progress = (float)state.baseStream.Position / state.baseStream.Length * 100f;
 			if (state.volPack != null) {
 				state.volPack.setLoadingProgress((int)progress);
 			}
@@ -129,9 +128,9 @@ namespace vol {
 			if (header == null) {
 				throw new IOException("Cannot read the header of " + fileName);
 			}
-			width = (int)header[0];
-			height = (int)header[1];
-			depth = (int)header[2];
+			width = header[0];
+			height = header[1];
+			depth = header[2];
 			data = new ushort[width, height, depth];
 			Stream s = null;
 				
@@ -207,8 +206,7 @@ namespace vol {
 		public static int readRevUShort(Stream ds) {
 			int b0 = ds.ReadByte();
 			int b1 = ds.ReadByte();
-			int ret = 0;
-			ret = b1 << 8;
+			int ret = b1 << 8;
 			ret |= b0;
 			return ret;
 		}
@@ -339,7 +337,7 @@ namespace vol {
 			
 			for (int x = 0; x < width; x++) {
 				if (volPack != null) {
-					volPack.setLoadingProgress((int)((float)doneCnt / voxelCnt * 100));
+					volPack.setLoadingProgress((int)(doneCnt / voxelCnt * 100));
 					// Pumps the message loop per x slice so the progress bar repaints during this
 					// synchronous pass.
 					Application.DoEvents();
@@ -370,7 +368,7 @@ namespace vol {
 					0.5f*(getVal2(x,y,Math.Min(z+1,depth-1)) - getVal2(x,y,Math.Max(z-1,0))));
 				// Scales by the value range; if every voxel has the same value this divides by
 				// zero.
-				float norm = 1f / (float)(maxVal - minVal);
+				float norm = 1f / (maxVal - minVal);
 				ret = ret.mult(norm);
 				return ret;
 			}
@@ -382,7 +380,7 @@ namespace vol {
 				Vector3D ret =  new Vector3D(0.5f*(getTrilinearVal(Math.Min(x+1,width-1),y,z) - getTrilinearVal(Math.Max(x-1,0),y,z)),
 					0.5f*(getTrilinearVal(x,Math.Min(y+1,height-1),z) - getTrilinearVal(x,Math.Max(y-1,0),z)),
 					0.5f*(getTrilinearVal(x,y,Math.Min(z+1,depth-1)) - getTrilinearVal(x,y,Math.Max(z-1,0))));
-				float norm = 1f / (float)(maxVal - minVal);
+				float norm = 1f / (maxVal - minVal);
 				ret = ret.mult(norm);
 				return ret;
 			}

@@ -183,7 +183,7 @@ namespace vol {
 		public void image11(int imgWidth, int imgHeight, int displayWidth, int displayHeight) {
 			// Resets first so the 1:1 factor applies to the initial extent, not an earlier zoom.
 			currExt = initExt;
-			zoom((double)((float)imgWidth / (float)displayWidth), (double)((float)imgHeight / (float)displayHeight));
+			zoom((float)imgWidth / displayWidth, (float)imgHeight / displayHeight);
 		}
 		
 		/// <summary>
@@ -226,7 +226,7 @@ namespace vol {
 		public float mapX(int displayX, int displayWidth) {
 			// Uses Width-1 so the last pixel lands on the last sample: width 100 over 256 samples
 			// sends pixel 99 to X+255.
-			return (float)(currExt.X + (float)displayX / (float)(displayWidth - 1) * (currExt.Width - 1f));
+			return currExt.X + (float)displayX / (displayWidth - 1) * (currExt.Width - 1f);
 		}
 		
 		/// <summary>
@@ -236,7 +236,7 @@ namespace vol {
 		/// <param name="displayHeight">height of the display-area</param>
 		/// <returns>transformed y-position</returns>
 		public float mapY(int displayY, int displayHeight) {
-			return (float)(currExt.Y + normalizeY(displayY, displayHeight) * (currExt.Height - 1f));
+			return currExt.Y + normalizeY(displayY, displayHeight) * (currExt.Height - 1f);
 		}
 		
 		/// <summary>
@@ -322,10 +322,10 @@ namespace vol {
 			float[] ret = new float[4];
 			// Offset is expressed in user units, relative to the initial extent with the same -1
 			// convention as mapX.
-			ret[0] = (float)((currExt.X - initExt.X) / (initExt.Width - 1f) * userCoordWidth);
-			ret[1] = (float)((currExt.Y - initExt.Y) / (initExt.Height - 1f) * userCoordHeight);
-			ret[2] = (float)(initExt.Width / currExt.Width);
-			ret[3] = (float)(initExt.Height / currExt.Height);
+			ret[0] = (currExt.X - initExt.X) / (initExt.Width - 1f) * userCoordWidth;
+			ret[1] = (currExt.Y - initExt.Y) / (initExt.Height - 1f) * userCoordHeight;
+			ret[2] = initExt.Width / currExt.Width;
+			ret[3] = initExt.Height / currExt.Height;
 			return ret;
 		}
 		

@@ -500,8 +500,7 @@ namespace vol.gui
         //----- draw box -----
         GL.glPushMatrix();  
         float[] glmat=new float[16];
-        float[,] f=new float[4,4];
-        f=box.getModelMatrixRef().getElemRef();
+        float[,] f=box.getModelMatrixRef().getElemRef();
         int i,j;
         // The box matrix is transposed into glmat because GL expects column-major order; glmat[1]
         // takes f[1,0], for example.
@@ -599,8 +598,8 @@ namespace vol.gui
             
             // Each pixel of drag turns the box by 0.04 in the units rotateY takes, so a 25 pixel
             // drag turns it by 1.
-            box.rotateY((float)deltaX*0.04f);
-            box.rotateX((float)-deltaY*0.04f);
+            box.rotateY(deltaX*0.04f);
+            box.rotateX(-deltaY*0.04f);
             mousePos.X=e.X;
             mousePos.Y=e.Y;
                      
@@ -615,8 +614,6 @@ namespace vol.gui
         {
           if(e.Button==MouseButtons.Left)
           {
-            zoom.mapX(e.X,this.Width);
-            zoom.mapY(e.Y,this.Height);
             zoom.queryZoomEnd(e.X,e.Y,this.Width,this.Height);
             this.Refresh();
             return;

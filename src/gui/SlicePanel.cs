@@ -178,7 +178,7 @@ namespace vol.gui
 			CsGL.OpenGL.OpenGL.glScalef(zoomConv[2],zoomConv[3],1); 
 			CsGL.OpenGL.OpenGL.glTranslatef(-zoomConv[0],-zoomConv[1],0);
 		    
-			CsGL.OpenGL.OpenGL.glColor3f((float)1,(float)1,(float)1);
+			CsGL.OpenGL.OpenGL.glColor3f(1f,1f,1f);
 		
 			if(blending){
 				CsGL.OpenGL.OpenGL.glEnable( CsGL.OpenGL.OpenGL.GL_BLEND );
@@ -236,7 +236,7 @@ namespace vol.gui
 		{
 			if(sc==null) return;
 			CsGL.OpenGL.OpenGL.glClearColor(0.0f, 0.0f, 0.0f, 1.0f);
-			CsGL.OpenGL.OpenGL.glViewport(0,0,(int)Width, (int)Height);
+			CsGL.OpenGL.OpenGL.glViewport(0,0,Width, Height);
 			CsGL.OpenGL.OpenGL.glMatrixMode( CsGL.OpenGL.OpenGL.GL_PROJECTION );
 			CsGL.OpenGL.OpenGL.glLoadIdentity();
 			CsGL.OpenGL.GLU.gluOrtho2D(0.0d,100.0d,0.0d,100.0d);
@@ -244,7 +244,7 @@ namespace vol.gui
 			// Uses the same upload as glDraw and sets linear filtering, which applies to the
 			// currently bound texture id.
 			CsGL.OpenGL.OpenGL.glBindTexture( CsGL.OpenGL.OpenGL.GL_TEXTURE_2D, (uint) sc.getTexID() );
-			CsGL.OpenGL.GL.glTexImage2D(CsGL.OpenGL.OpenGL.GL_TEXTURE_2D, 0, (int) sc.getColorMode() , sc.getTexWidth(), sc.getTexHeight(), 0, CsGL.OpenGL.OpenGL.GL_RGBA, CsGL.OpenGL.OpenGL.GL_UNSIGNED_BYTE, sc.getTexData());
+			CsGL.OpenGL.GL.glTexImage2D(CsGL.OpenGL.OpenGL.GL_TEXTURE_2D, 0, sc.getColorMode() , sc.getTexWidth(), sc.getTexHeight(), 0, CsGL.OpenGL.OpenGL.GL_RGBA, CsGL.OpenGL.OpenGL.GL_UNSIGNED_BYTE, sc.getTexData());
 			CsGL.OpenGL.GL.glTexParameteri(CsGL.OpenGL.OpenGL.GL_TEXTURE_2D,CsGL.OpenGL.OpenGL.GL_TEXTURE_MAG_FILTER, CsGL.OpenGL.OpenGL.GL_LINEAR);
 			CsGL.OpenGL.GL.glTexParameteri(CsGL.OpenGL.OpenGL.GL_TEXTURE_2D,CsGL.OpenGL.OpenGL.GL_TEXTURE_MIN_FILTER, CsGL.OpenGL.OpenGL.GL_LINEAR);
 			
@@ -302,10 +302,6 @@ namespace vol.gui
 		protected override void OnMouseUp(MouseEventArgs e)
 		{
 		    if(e.Button==MouseButtons.Left){
-				float x = zoom.mapX(e.X,Width);
-				float y = zoom.mapY(e.Y,Height);
-				// The drop point is passed in window pixels; the mapped x and y above are not
-				// used.
 				zoom.queryZoomEnd(e.X,e.Y,Width,Height);
 				Refresh();
 			}

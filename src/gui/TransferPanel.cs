@@ -68,8 +68,6 @@ namespace vol.gui {
 
 			this.BackColor = System.Drawing.Color.White;
 
-			this.BackColor =System.Drawing.Color.White;
-
 			this.Resize += new System.EventHandler(TransferPanel_Resize);
 		}
 
@@ -206,19 +204,16 @@ namespace vol.gui {
 		private int mapToPosY(float alpha, float y0, float h) {
 			// y0 is the bottom edge: alpha 0 maps to y0 and alpha 1 maps to y0 - h, because screen
 			// y grows downward.
-			float y =  y0 - (float)Math.Round((1 / (1)) * alpha * (h));
+			float y =  y0 - (float)Math.Round(alpha * h);
 			return (int)y;
 
 		}
 
 		private float mapToKey(int posX, float x0, float w) {
-			float key = (tf.getMaxVal() - tf.getMinVal()) / w * (posX - x0) + tf.getMinVal(); 
-			return key;
+			return (tf.getMaxVal() - tf.getMinVal()) / w * (posX - x0) + tf.getMinVal();
 		}
 		private float mapToAlpha(int posY, float y0, float h) {
-			float alpha = 1/h * (y0 - posY);
-
-			return alpha;
+			return 1/h * (y0 - posY);
 		}
 
 		private void delete(int x, int y) {

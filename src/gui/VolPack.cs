@@ -506,9 +506,8 @@ namespace vol.gui
 
 		private void startNormalPrecalculation(){
 			progressBar.Value = 0;
-			progressBar.Value = 0;
 			lCalculation.Text = "precalc..";
-			// Runs synchronously and reports through setCalculationProgress, so the form stays
+			// Runs synchronously and reports through setLoadingProgress, so the form stays
 			// busy until this returns.
 			volData.calcAllGradients(this);
 			lLoadingFinished.Text = "100 %";

@@ -52,7 +52,6 @@ namespace vol.raycast
 				// Keeps the UI responsive between rows, since rendering runs on the UI thread.
 				System.Windows.Forms.Application.DoEvents();
 				for (int j = 0; j < width; j++){
-					hits = null;
 					ray = rc.parallelRay(j, i);
 					
 					hits = vBox.calcIntersections(ray);

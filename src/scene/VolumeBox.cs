@@ -47,7 +47,7 @@ namespace vol.scene
 			// about 0.996.
 			float scf=4f/max;
 			// scaling factors evaluatet
-			float wd=scf*(float)width/2f, hd=scf*(float)height/2f, dd=scf*(float)depth/2f;
+			float wd=scf*width/2f, hd=scf*height/2f, dd=scf*depth/2f;
 			// positions for each axis
 			xMin=-wd;
 			xMax=wd;
@@ -75,9 +75,9 @@ namespace vol.scene
 		/// </summary>
 		private void calcMappingMatrix(){
 			// calculate position mapping (OpenGL world coordinates to voxel space)
-			float _dw=(float)width/(xMax-xMin);
-			float _dh=(float)height/(yMax-yMin);
-			float _dd=(float)depth/(zMax-zMin);
+			float _dw=width/(xMax-xMin);
+			float _dh=height/(yMax-yMin);
+			float _dd=depth/(zMax-zMin);
 			// world coordinates to voxel space
 			Vector3D _r0=new Vector3D(_dw,0,0,-_dw*xMin);
 			Vector3D _r1=new Vector3D(0,_dh,0,-_dh*yMin);

@@ -33,7 +33,7 @@ namespace vol.scene
 			max=Math.Max(max,depth);
 			float scf=4f/max;
 			// scaling factors evaluatet
-			float wd=scf*(float)width/2f, hd=scf*(float)height/2f, dd=scf*(float)depth/2f;
+			float wd=scf*width/2f, hd=scf*height/2f, dd=scf*depth/2f;
 
 			//Quader
 			center=new Vector3D(0,0,0,1);
@@ -72,7 +72,7 @@ namespace vol.scene
 			max=Math.Max(max,depth);
 			float scf=4f/max;
 			// scaling factors evaluatet
-			float wd=scf*(float)width/2f, hd=scf*(float)height/2f, dd=scf*(float)depth/2f;
+			float wd=scf*width/2f, hd=scf*height/2f, dd=scf*depth/2f;
 
 			//Quader
 			center=new Vector3D(0,0,0,1);
@@ -103,9 +103,9 @@ namespace vol.scene
 		/// </summary>
 		private void calcMappingMatrix(){
 			// calculate position mapping (OpenGL world coordinates to voxel space)
-			float _dw=(float)width/(2f*halfLengths[0]);
-			float _dh=(float)height/(2f*halfLengths[1]);
-			float _dd=(float)depth/(2f*halfLengths[2]);
+			float _dw=width/(2f*halfLengths[0]);
+			float _dh=height/(2f*halfLengths[1]);
+			float _dd=depth/(2f*halfLengths[2]);
 			float xMin=center.getX()-halfLengths[0],
 				yMin=center.getY()-halfLengths[1],
 				zMin=center.getZ()-halfLengths[2];

@@ -36,9 +36,9 @@ namespace vol.shading
 					if(sampleMode==NEAREST){
 						// Same y flip as getSampleIntensity, kept here because the gradient is
 						// fetched directly.
-						gradient=volData.getGradient2((float)Math.Round(pos.getX()), (float)Math.Round((float)(height-pos.getY())), (float)Math.Round(pos.getZ()));
+						gradient=volData.getGradient2((float)Math.Round(pos.getX()), (float)Math.Round(height-pos.getY()), (float)Math.Round(pos.getZ()));
 					} else if(sampleMode==TRILINEAR){
-						gradient=volData.getTriGradient(pos.getX(), (float)(height-pos.getY()), pos.getZ());
+						gradient=volData.getTriGradient(pos.getX(), height-pos.getY(), pos.getZ());
 					}
 					if(gradient==null)
 						gradient=new Vector3D(0,0,0,1);
@@ -50,9 +50,9 @@ namespace vol.shading
 			}
 			// Example: samples 10, 20 and 30 with rate 3 average to 20, which is then looked up in
 			// the transfer function.
-			c/=(float)samplingRate;
+			c/=samplingRate;
 			if(phong!=null){
-				grad=grad.mult(1f/(float)samplingRate);
+				grad=grad.mult(1f/samplingRate);
 			}
 
 			result=tf.evaluate(c);

@@ -49,7 +49,7 @@ namespace vol.shading
 					}else if(sampleMode==TRILINEAR){
 						gradLength=volData.getTriGradLength(pos.getX(),height-pos.getY(),pos.getZ());
 					}
-					sf*=(float)Math.Pow((double)gradLength,(double)gf);
+					sf*=(float)Math.Pow(gradLength,gf);
 					if(sf>1)
 						sf=1;
 				}

@@ -63,10 +63,9 @@ namespace vol.shading
 		/// </summary>
 		protected Vector3D phongShading(Vector3D pos,float[] color,float fa, float fd, float fs){
 
-			float[] col=color;
-			Vector3D amb=new Vector3D(col[0]*fa,col[1]*fa,col[2]*fa,1.0f);
-			Vector3D dif=new Vector3D(col[0]*fd,col[1]*fd,col[2]*fd,1.0f);
-			Vector3D spc=new Vector3D(col[0]*fs,col[1]*fs,col[2]*fs,1.0f);
+			Vector3D amb=new Vector3D(color[0]*fa,color[1]*fa,color[2]*fa,1.0f);
+			Vector3D dif=new Vector3D(color[0]*fd,color[1]*fd,color[2]*fd,1.0f);
+			Vector3D spc=new Vector3D(color[0]*fs,color[1]*fs,color[2]*fs,1.0f);
 			Vector3D g=new Vector3D();
 			if(sampleMode==NEAREST){
 				g=volData.getGradient2(
