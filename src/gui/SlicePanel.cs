@@ -62,7 +62,7 @@ namespace vol.gui
 		}	    
 
 
-		public global::vol.transfer.ITransferFkt getTransferFktRef(){
+		public vol.transfer.ITransferFkt getTransferFktRef(){
 			return tf;
 		}
 	  
@@ -165,9 +165,9 @@ namespace vol.gui
 			// Without a dataset there is no slice to draw.
 			if(sc==null) return;
 		
-			CsGL.OpenGL.OpenGL.glClear(CsGL.OpenGL.OpenGL.GL_COLOR_BUFFER_BIT);
-			CsGL.OpenGL.OpenGL.glMatrixMode(CsGL.OpenGL.OpenGL.GL_MODELVIEW);
-			CsGL.OpenGL.OpenGL.glLoadIdentity();
+			OpenGL.glClear(OpenGL.GL_COLOR_BUFFER_BIT);
+			OpenGL.glMatrixMode(OpenGL.GL_MODELVIEW);
+			OpenGL.glLoadIdentity();
 			
 			// Both the quad and the projection use a 0..100 space on each axis, so the zoom
 			// parameters are asked for in those units and not in pixels.
@@ -175,78 +175,78 @@ namespace vol.gui
 			
 			// Scale comes before translate, so the offset in zoomConv[0..1] is applied in unscaled
 			// 0..100 units.
-			CsGL.OpenGL.OpenGL.glScalef(zoomConv[2],zoomConv[3],1); 
-			CsGL.OpenGL.OpenGL.glTranslatef(-zoomConv[0],-zoomConv[1],0);
+			OpenGL.glScalef(zoomConv[2],zoomConv[3],1); 
+			OpenGL.glTranslatef(-zoomConv[0],-zoomConv[1],0);
 		    
-			CsGL.OpenGL.OpenGL.glColor3f(1f,1f,1f);
+			OpenGL.glColor3f(1f,1f,1f);
 		
 			if(blending){
-				CsGL.OpenGL.OpenGL.glEnable( CsGL.OpenGL.OpenGL.GL_BLEND );
-				CsGL.OpenGL.OpenGL.glBlendFunc(CsGL.OpenGL.OpenGL.GL_SRC_ALPHA,CsGL.OpenGL.OpenGL.GL_ONE_MINUS_SRC_ALPHA);  
+				OpenGL.glEnable( OpenGL.GL_BLEND );
+				OpenGL.glBlendFunc(OpenGL.GL_SRC_ALPHA,OpenGL.GL_ONE_MINUS_SRC_ALPHA);  
 			}else{
-				CsGL.OpenGL.OpenGL.glDisable( CsGL.OpenGL.OpenGL.GL_BLEND );
+				OpenGL.glDisable( OpenGL.GL_BLEND );
 			}
 
-			CsGL.OpenGL.OpenGL.glEnable( CsGL.OpenGL.OpenGL.GL_TEXTURE_2D );
-			CsGL.OpenGL.OpenGL.glBindTexture( CsGL.OpenGL.OpenGL.GL_TEXTURE_2D, (uint) sc.getTexID() );
+			OpenGL.glEnable( OpenGL.GL_TEXTURE_2D );
+			OpenGL.glBindTexture( OpenGL.GL_TEXTURE_2D, (uint) sc.getTexID() );
 			// The texture is uploaded again on every draw, so slice changes made by sc.render() or
 			// a move appear without any separate upload step.
-			CsGL.OpenGL.GL.glTexImage2D(CsGL.OpenGL.OpenGL.GL_TEXTURE_2D, 0, sc.getColorMode() , sc.getTexWidth(), sc.getTexHeight(), 0, CsGL.OpenGL.OpenGL.GL_RGBA,  CsGL.OpenGL.OpenGL.GL_UNSIGNED_BYTE, sc.getTexData());
+			GL.glTexImage2D(OpenGL.GL_TEXTURE_2D, 0, sc.getColorMode() , sc.getTexWidth(), sc.getTexHeight(), 0, OpenGL.GL_RGBA,  OpenGL.GL_UNSIGNED_BYTE, sc.getTexData());
 			
-			CsGL.OpenGL.OpenGL.glBegin(CsGL.OpenGL.OpenGL.GL_QUADS);
-			CsGL.OpenGL.OpenGL.glTexCoord2f(0,0); 
-			CsGL.OpenGL.OpenGL.glVertex2i(0,0);
-			CsGL.OpenGL.OpenGL.glTexCoord2f(1,0);
-			CsGL.OpenGL.OpenGL.glVertex2i(100,0);
-			CsGL.OpenGL.OpenGL.glTexCoord2f(1,1);
-			CsGL.OpenGL.OpenGL.glVertex2i(100,100);
-			CsGL.OpenGL.OpenGL.glTexCoord2f(0,1);
-			CsGL.OpenGL.OpenGL.glVertex2i(0,100);
-			CsGL.OpenGL.OpenGL.glEnd();	
-			CsGL.OpenGL.OpenGL.glDisable( CsGL.OpenGL.OpenGL.GL_TEXTURE_2D );
+			OpenGL.glBegin(OpenGL.GL_QUADS);
+			OpenGL.glTexCoord2f(0,0); 
+			OpenGL.glVertex2i(0,0);
+			OpenGL.glTexCoord2f(1,0);
+			OpenGL.glVertex2i(100,0);
+			OpenGL.glTexCoord2f(1,1);
+			OpenGL.glVertex2i(100,100);
+			OpenGL.glTexCoord2f(0,1);
+			OpenGL.glVertex2i(0,100);
+			OpenGL.glEnd();	
+			OpenGL.glDisable( OpenGL.GL_TEXTURE_2D );
 			// Blending is switched off after the quad so the zoom rectangle is always drawn
 			// opaque.
-			CsGL.OpenGL.OpenGL.glDisable( CsGL.OpenGL.OpenGL.GL_BLEND );
+			OpenGL.glDisable( OpenGL.GL_BLEND );
 
 			// The drag rectangle is drawn with an identity modelview so it stays in screen-fixed
 			// 0..100 space and is not moved by the current zoom.
 			if(zoom.queryZoomActive()){
-				CsGL.OpenGL.OpenGL.glPushMatrix();
-				CsGL.OpenGL.OpenGL.glLoadIdentity();
+				OpenGL.glPushMatrix();
+				OpenGL.glLoadIdentity();
 
-				CsGL.OpenGL.OpenGL.glPolygonMode(CsGL.OpenGL.OpenGL.GL_FRONT_AND_BACK, CsGL.OpenGL.OpenGL.GL_LINE);
+				OpenGL.glPolygonMode(OpenGL.GL_FRONT_AND_BACK, OpenGL.GL_LINE);
 				
 				float[] zoomTrans = zoom.getQueryZoomBox(Width,Height,100,100);
-				CsGL.OpenGL.OpenGL.glBegin(CsGL.OpenGL.OpenGL.GL_QUADS);
-				CsGL.OpenGL.OpenGL.glVertex2f( zoomTrans[0], zoomTrans[3]);  
-				CsGL.OpenGL.OpenGL.glVertex2f( zoomTrans[2], zoomTrans[3]);  
-				CsGL.OpenGL.OpenGL.glVertex2f( zoomTrans[2], zoomTrans[1]);  
-				CsGL.OpenGL.OpenGL.glVertex2f( zoomTrans[0], zoomTrans[1]);
-				CsGL.OpenGL.OpenGL.glEnd();	
+				OpenGL.glBegin(OpenGL.GL_QUADS);
+				OpenGL.glVertex2f( zoomTrans[0], zoomTrans[3]);  
+				OpenGL.glVertex2f( zoomTrans[2], zoomTrans[3]);  
+				OpenGL.glVertex2f( zoomTrans[2], zoomTrans[1]);  
+				OpenGL.glVertex2f( zoomTrans[0], zoomTrans[1]);
+				OpenGL.glEnd();	
 				
-				CsGL.OpenGL.OpenGL.glPopMatrix();
+				OpenGL.glPopMatrix();
 				// Fill mode must be restored, or the next frame's textured quad would be drawn as
 				// an outline.
-				CsGL.OpenGL.OpenGL.glPolygonMode(CsGL.OpenGL.OpenGL.GL_FRONT_AND_BACK, CsGL.OpenGL.OpenGL.GL_FILL); 
+				OpenGL.glPolygonMode(OpenGL.GL_FRONT_AND_BACK, OpenGL.GL_FILL); 
 			}
-			CsGL.OpenGL.OpenGL.glFlush();
+			OpenGL.glFlush();
 		}
 	    
 		protected override void InitGLContext()
 		{
 			if(sc==null) return;
-			CsGL.OpenGL.OpenGL.glClearColor(0.0f, 0.0f, 0.0f, 1.0f);
-			CsGL.OpenGL.OpenGL.glViewport(0,0,Width, Height);
-			CsGL.OpenGL.OpenGL.glMatrixMode( CsGL.OpenGL.OpenGL.GL_PROJECTION );
-			CsGL.OpenGL.OpenGL.glLoadIdentity();
-			CsGL.OpenGL.GLU.gluOrtho2D(0.0d,100.0d,0.0d,100.0d);
+			OpenGL.glClearColor(0.0f, 0.0f, 0.0f, 1.0f);
+			OpenGL.glViewport(0,0,Width, Height);
+			OpenGL.glMatrixMode( OpenGL.GL_PROJECTION );
+			OpenGL.glLoadIdentity();
+			GLU.gluOrtho2D(0.0d,100.0d,0.0d,100.0d);
 
 			// Uses the same upload as glDraw and sets linear filtering, which applies to the
 			// currently bound texture id.
-			CsGL.OpenGL.OpenGL.glBindTexture( CsGL.OpenGL.OpenGL.GL_TEXTURE_2D, (uint) sc.getTexID() );
-			CsGL.OpenGL.GL.glTexImage2D(CsGL.OpenGL.OpenGL.GL_TEXTURE_2D, 0, sc.getColorMode() , sc.getTexWidth(), sc.getTexHeight(), 0, CsGL.OpenGL.OpenGL.GL_RGBA, CsGL.OpenGL.OpenGL.GL_UNSIGNED_BYTE, sc.getTexData());
-			CsGL.OpenGL.GL.glTexParameteri(CsGL.OpenGL.OpenGL.GL_TEXTURE_2D,CsGL.OpenGL.OpenGL.GL_TEXTURE_MAG_FILTER, CsGL.OpenGL.OpenGL.GL_LINEAR);
-			CsGL.OpenGL.GL.glTexParameteri(CsGL.OpenGL.OpenGL.GL_TEXTURE_2D,CsGL.OpenGL.OpenGL.GL_TEXTURE_MIN_FILTER, CsGL.OpenGL.OpenGL.GL_LINEAR);
+			OpenGL.glBindTexture( OpenGL.GL_TEXTURE_2D, (uint) sc.getTexID() );
+			GL.glTexImage2D(OpenGL.GL_TEXTURE_2D, 0, sc.getColorMode() , sc.getTexWidth(), sc.getTexHeight(), 0, OpenGL.GL_RGBA, OpenGL.GL_UNSIGNED_BYTE, sc.getTexData());
+			GL.glTexParameteri(OpenGL.GL_TEXTURE_2D,OpenGL.GL_TEXTURE_MAG_FILTER, OpenGL.GL_LINEAR);
+			GL.glTexParameteri(OpenGL.GL_TEXTURE_2D,OpenGL.GL_TEXTURE_MIN_FILTER, OpenGL.GL_LINEAR);
 			
 		}
 	    
