@@ -134,7 +134,7 @@ namespace vol
 			return max;
 		}
 		
-		public void strechGrayValues2()
+		public void stretchGrayValues()
 		{
 			if(colorMode==GRAY)
 			{

@@ -163,7 +163,7 @@ namespace vol.tests
 			v.Close();
 
 			Texture2D gray = new Texture2D(3, 1, Texture2D.GRAY, new byte[]{50, 100, 150});
-			gray.strechGrayValues2();
+			gray.stretchGrayValues();
 			Assert.Equal(0, gray.getData()[0]);
 			Assert.InRange(gray.getData()[1], 126, 128);
 			Assert.InRange(gray.getData()[2], 254, 255);

@@ -453,8 +453,8 @@ namespace vol.gui
         //----- draw camera frame ----------
         GL.glColor3f(0.6f,0.6f,0.6f);
         //----- apper left p0 -----
-        vol.geom.Vector3D p0=c.getPos();
-        vol.geom.Vector3D[] cameraExtends=c.getViewExtend(vp);
+        Vector3D p0=c.getPos();
+        Vector3D[] cameraExtends=c.getViewExtend(vp);
         GL.glEnable(GL.GL_TEXTURE_2D);
         GL.glEnable(GL.GL_BLEND);
         GL.glBlendFunc(GL.GL_SRC_ALPHA,GL.GL_ONE_MINUS_SRC_ALPHA);       
@@ -517,8 +517,8 @@ namespace vol.gui
         //----- draw ray -----       
         r=rc.calcParallelRay(50,20);
         GL.glColor3f(1,1,1);
-        vol.geom.Vector3D v=r.getP0();
-        vol.geom.Vector3D w=r.getV();
+        Vector3D v=r.getP0();
+        Vector3D w=r.getV();
         w=v.add(w.mult(20));     
         GL.glBegin(GL.GL_LINES);
         GL.glVertex3f(v.getX(),v.getY(),-v.getZ());
@@ -526,7 +526,7 @@ namespace vol.gui
         GL.glEnd(); 
 
         //----- draw intersection -----
-        vol.geom.Vector3D[] intersections=box.calcIntersections(r);
+        Vector3D[] intersections=box.calcIntersections(r);
         if(intersections!=null)
         {
           // These write the entry and exit points to the console on every scene redraw.

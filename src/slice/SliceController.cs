@@ -233,7 +233,7 @@ namespace vol.slice
 		public void highContrast()
 		{
 			// Stretches the current texture in place; the next render() replaces it.
-			slice.strechGrayValues2();
+			slice.stretchGrayValues();
 		}
 
 		public void setContrast(bool enabled)
